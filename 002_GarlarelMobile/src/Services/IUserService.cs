@@ -1,0 +1,21 @@
+using System.Threading.Tasks;
+
+namespace Garlarel.Mobile.Services
+{
+    public interface IUserService
+    {
+        Task<bool> LoginAsync(string username, string password);
+
+        Task<bool> AnonymousLoginAsync();
+
+        Task LogoutAsync();
+
+        Task<bool> GoogleLoginAsync(string accessCode);
+
+        Task<bool> RegisterAnonymous(string email, string oldPassword, string password, string confirmPassword);
+
+        Task<bool> SubscribeToPremiumAccess(int planId, string transactionId);
+
+        Task<bool> CheckIfLicenceCategoryHasChanged();
+    }
+}

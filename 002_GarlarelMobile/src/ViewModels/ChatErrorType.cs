@@ -1,0 +1,8 @@
+namespace Garlarel.Mobile.ViewModels
+{
+    public enum ChatErrorType
+    {
+        NoConnection,
+        ServerError
+    }
+}

@@ -1,0 +1,8 @@
+namespace Garlarel.Mobile.ViewModels
+{
+    public enum ChatType
+    {
+        Conversation,
+        Ask2Errors
+    }
+}

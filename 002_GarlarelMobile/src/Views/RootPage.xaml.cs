@@ -1,0 +1,20 @@
+using Garlarel.Mobile.Interfaces;
+using Garlarel.Mobile.ViewModels;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Garlarel.Mobile.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class RootPage : FlyoutPage, INavigable
+    {
+        public INavigation Nav => this.Navigation;
+        public PageType PageType { get; set; } = PageType.FlyoutPage;
+
+        public RootPage()
+        {
+            InitializeComponent();
+        }
+
+    }
+}

@@ -1,0 +1,20 @@
+using System;
+
+using Newtonsoft.Json;
+
+namespace Garlarel.SDK.Models
+{
+    public class AnswerLogDto
+    {
+        public int AnswerId { get; set; }
+        public int QuestionId { get; set; }
+        public int ChapterId { get; set; }
+        public int SimulatorId { get; set; }
+        public int QuestionNumber { get; set; }
+        public DateTime Date { get; set; }
+        public bool IsRight { get; set; }
+
+        [JsonIgnore]
+        public QuestionDto Question { get; set; }
+    }
+}
