@@ -24,7 +24,7 @@ namespace Garlarel.SDK
             HttpClient = new HttpClient
             {
                 MaxResponseContentBufferSize = 256000, 
-                BaseAddress = new Uri(_prodEnvironnementAdresse)
+                BaseAddress = new Uri(Environment.GetEnvironmentVariable("GARLAREL_API_URL") ?? _prodEnvironnementAdresse)
             };
             language = "fr";
             if (language != "")
@@ -97,13 +97,17 @@ namespace Garlarel.SDK
         }
 
         public Task<bool> Register(string email, string password, string confirmPassword, bool isAnonymous = false)
+            => Register(email, password, confirmPassword, PlatformOrigin.Unknown, isAnonymous);
+
+        public Task<bool> Register(string email, string password, string confirmPassword, PlatformOrigin platform, bool isAnonymous = false)
         {
             var register = new RegisterDto
             {
                 Email = email,
                 Password = password,
                 ConfirmPassword = confirmPassword,
-                IsAnonymous = isAnonymous
+                IsAnonymous = isAnonymous,
+                Platform = platform
             };
 
             var response = JsonConvert.SerializeObject(register);
@@ -151,6 +155,32 @@ namespace Garlarel.SDK
                 .OnlyCheckIfSuccessfulStatusCode()
                 .SendAsync<bool>();
         }
+        public Task<bool> SubscribeToPremiumAccess(UserAccessRequestDto accessRequest, PlatformOrigin platform)
+        {
+            var access = JsonConvert.SerializeObject(accessRequest);
+
+            var request =
+                new GarlarelRequest(HttpClient, HttpMethod.Post, $"/api/account/AccessByPaymentPlan?platform={platform}", _jsonSerializer);
+
+            return
+                request
+                .WithContent(new StringContent(access, Encoding.UTF8, "application/json"))
+                .OnlyCheckIfSuccessfulStatusCode()
+                .SendAsync<bool>();
+        }
+        public Task<bool> SetCurrentLicenceCategory(LicenceCategoryDto licence)
+        {
+            var content = JsonConvert.SerializeObject(licence);
+
+            var request =
+                new GarlarelRequest(HttpClient, HttpMethod.Post, "/api/Account/CurrentLicenceCategory", _jsonSerializer);
+
+            return
+                request
+                .WithContent(new StringContent(content, Encoding.UTF8, "application/json"))
+                .OnlyCheckIfSuccessfulStatusCode()
+                .SendAsync<bool>();
+        }
         public Task<bool> ResubscribeToPremiumAccess(UserAccessDto access)
         {
             var serializedAccess = JsonConvert.SerializeObject(access);
@@ -165,29 +195,29 @@ namespace Garlarel.SDK
                 .SendAsync<bool>();
         }
 
-        public async Task<List<LicenceDto>> GetLicences()
+        public async Task<List<LicenceCategoryDto>> GetLicences()
         {
             try
             {
                 var response = await HttpClient.GetAsync("/api/exams");
                 var content = await response.Content.ReadAsStringAsync();
 
-                return JsonConvert.DeserializeObject<List<LicenceDto>>(content);
+                return JsonConvert.DeserializeObject<List<LicenceCategoryDto>>(content);
             }
             catch (Exception)
             {
-                return new List<LicenceDto>();
+                return new List<LicenceCategoryDto>();
             }
             
         }
-        public Task<List<LicenceDto>> GetLicencesForMobile()
+        public Task<List<LicenceCategoryDto>> GetLicencesForMobile()
         {
             var request = new GarlarelRequest(HttpClient, HttpMethod.Get, "/api/exams", _jsonSerializer);
 
             return
                 request
-                    .WithFallbackValue(new List<LicenceDto>())
-                    .SendAsync<List<LicenceDto>>();
+                    .WithFallbackValue(new List<LicenceCategoryDto>())
+                    .SendAsync<List<LicenceCategoryDto>>();
         }
         public Task<List<QuestionDto>> GetQuestionsByChapter(int chapterId)
         {
@@ -402,6 +432,29 @@ namespace Garlarel.SDK
             }
             
         }
+        public async Task<SimulatorDto> StartUltimateExamSimulator(int licenceId)
+        {
+            try
+            {
+                var response = await HttpClient.GetAsync($"/api/simulators/start/ultimate/{licenceId}");
+                var content = await response.Content.ReadAsStringAsync();
+
+                return JsonConvert.DeserializeObject<SimulatorDto>(content);
+            }
+            catch (Exception)
+            {
+                return new SimulatorDto();
+            }
+        }
+        public Task<List<QuestionDto>> GetUltimateQuestions(int licenceId)
+        {
+            var request = new GarlarelRequest(HttpClient, HttpMethod.Get, $"/api/exams/{licenceId}/questions/ultimate", _jsonSerializer);
+
+            return
+                request
+                    .WithFallbackValue(new List<QuestionDto>())
+                    .SendAsync<List<QuestionDto>>();
+        }
         public async Task<List<TrafficSignsDto>> StartTrafficSignsGame()
         {
             var signs = new List<TrafficSignsDto>();
@@ -516,6 +569,24 @@ namespace Garlarel.SDK
                     .WithFallbackValue(false)
                     .SendAsync<bool>();
         }
+        public Task<int> GetProgressScore()
+        {
+            var request = new GarlarelRequest(HttpClient, HttpMethod.Get, "/api/simulators/progress/score", _jsonSerializer);
+
+            return
+                request
+                    .WithFallbackValue(0)
+                    .SendAsync<int>();
+        }
+        public Task<int> GetSmartExamAvailability()
+        {
+            var request = new GarlarelRequest(HttpClient, HttpMethod.Get, "/api/simulators/smart/availability", _jsonSerializer);
+
+            return
+                request
+                    .WithFallbackValue(0)
+                    .SendAsync<int>();
+        }
         public Task<List<ChapterResultDto>> GetChapterResults()
         {
             var request = new GarlarelRequest(HttpClient, HttpMethod.Get, "/api/simulators/chapters/results", _jsonSerializer);
@@ -602,6 +673,20 @@ namespace Garlarel.SDK
             var response = await HttpClient.PostAsync("/api/Account/UserBotDailyTestPreferences", content);
 
             return response.IsSuccessStatusCode;
+        }
+        public Task<ChatbotResponseDto> GetChatbotResponseAsync(ChatbotRequestDto chatbotRequest, string accessToken)
+        {
+            SetAuthorizationHeader(accessToken);
+
+            var content = JsonConvert.SerializeObject(chatbotRequest);
+
+            var request =
+                new GarlarelRequest(HttpClient, HttpMethod.Post, "/api/chatbot", _jsonSerializer);
+
+            return
+                request
+                .WithContent(new StringContent(content, Encoding.UTF8, "application/json"))
+                .SendAsync<ChatbotResponseDto>();
         }
         public async Task<bool> UpdateUserBotConversationReference(UserBotProfileDto profile)
         {

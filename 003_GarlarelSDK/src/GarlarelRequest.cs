@@ -142,7 +142,7 @@ namespace Garlarel.SDK
                 {
                     Error = "Unhandled",
                     HttpStatusCode = response.StatusCode,
-                    Description = await GetContentStringByStreamAsync(response),
+                    Description = await response.Content.ReadAsStringAsync(),
                 };
             }
 

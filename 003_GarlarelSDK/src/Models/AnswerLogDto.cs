@@ -13,6 +13,9 @@ namespace Garlarel.SDK.Models
         public int QuestionNumber { get; set; }
         public DateTime Date { get; set; }
         public bool IsRight { get; set; }
+        public int QuestionChapterId { get; set; }
+        public bool IsSerious { get; set; }
+        public bool HasBeenGiven { get; set; }
 
         [JsonIgnore]
         public QuestionDto Question { get; set; }

@@ -24,6 +24,7 @@ namespace Garlarel.SDK.Models
         BookmarkLevelPending, 
         BookmarkLevelToWork, 
         BookmarkLevelToCheck, 
-        BookmarkLevelMastered
+        BookmarkLevelMastered,
+        None
     }
 }

@@ -12,7 +12,7 @@ namespace Garlarel.SDK.Models
         public string Picture { get; set; }
         public int ExamId { get; set; }
         public bool IsLimited { get; set; }
-        public LicenceDto Licence { get; set; }
+        public LicenceCategoryDto Licence { get; set; }
         [JsonIgnore]
         public List<QuestionDto> Questions { get; set; }
     }

@@ -8,5 +8,6 @@ namespace Garlarel.SDK.Models
         public string ChapterTitle { get; set; }
         public string ChapterPicture { get; set; }
         public int AverageScore { get; set; }
+        public bool IsLimited { get; set; }
     }
 }

@@ -15,6 +15,8 @@ namespace Garlarel.SDK.Models
         public string MediaUrlFull { get; set; }
         public int MediaDuration { get; set; }
         public int ChapterID { get; set; }
+        public int QuestionChapterId { get; set; }
+        public bool IsSeriousFault { get; set; }
         public List<AnswerDto> Answers { get; set; }
     }      
 }

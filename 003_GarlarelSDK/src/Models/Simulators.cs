@@ -21,6 +21,7 @@ namespace Garlarel.SDK.Models
         Smart,
         Quick,
         Daily,
-        Other
+        Other,
+        Ultimate
     }
 }

@@ -44,5 +44,6 @@ namespace Garlarel.SDK.Models
         public bool HasBotProfile { get; set; }
         public string BotLinkUrl { get; set; }
         public bool HasDismissedBotInfo {get;set;}
+        public int CurrentCategoryId { get; set; }
     }
 }

@@ -1,0 +1,14 @@
+namespace Garlarel.SDK.Models
+{
+    public class Token
+    {
+        public string access_token { get; set; }
+        public string token_type { get; set; }
+        public int expires_in { get; set; }
+    }
+
+    public class SocialLoginResponse
+    {
+        public string access_token { get; set; }
+    }
+}
