@@ -1,7 +1,11 @@
 using Android.Views;
 using Garlarel.Mobile.Droid.Effects;
 using Google.Android.Material.BottomNavigation;
+using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: ResolutionGroupName("AlneTo")]
+[assembly: ExportEffect(typeof(NoShiftEffect), "NoShiftEffect")]
 
 namespace Garlarel.Mobile.Droid.Effects
 {
