@@ -1,5 +1,3 @@
-using Garlarel.Mobile.CustomControls.Scanner.Views;
-using Garlarel.Mobile.Models.Payment;
 using Garlarel.Mobile.Resx;
 using Garlarel.Mobile.Services;
 using Garlarel.Mobile.ViewModels;
@@ -19,9 +17,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Resx_AppResources = Garlarel.Mobile.Resx.AppResources;
 using Garlarel.Mobile.Models;
-using Garlarel.Mobile.Models.Licences;
-using Garlarel.Mobile.Models.Bookmarks;
-using Garlarel.Mobile.Models.Priorities;
 using Garlarel.Mobile.Helpers;
 
 namespace Garlarel.Mobile
@@ -31,6 +26,16 @@ namespace Garlarel.Mobile
         #region Constructors
         public App()
         {
+            DependencyService.Register<IStorageService, StorageService>();
+            DependencyService.Register<IDataService, DataService>();
+            DependencyService.Register<IUserService, UserService>();
+            DependencyService.Register<IAuthService, AuthService>();
+            DependencyService.Register<INavigationService, NavigationService>();
+            DependencyService.Register<ISimulatorService, SimulatorService>();
+            DependencyService.Register<ISyncDataService, SyncDataService>();
+            DependencyService.Register<ISyncImageService, SyncImageService>();
+            DependencyService.Register<IInAppService, Services.Implementations.InAppService>();
+
             if (Device.RuntimePlatform == "iOS" || Device.RuntimePlatform == "Android")
             {
                 var ci = new CultureInfo("fr-BE");
@@ -73,9 +78,9 @@ namespace Garlarel.Mobile
                     Settings.IsPremiumUser = userProfile.IsPremium;
                     if (userProfile.IsPremium)
                     {
-                        if (userProfile.PremiumEndDate.HasValue)
+                        if (userProfile.PremiumExpirationDate.HasValue)
                         {
-                            if (userProfile.PremiumEndDate.Value < DateTime.Now)
+                            if (userProfile.PremiumExpirationDate.Value < DateTime.Now)
                             {
                                 Settings.IsPremiumUser = false;
                             }

@@ -29,19 +29,19 @@ namespace Garlarel.Mobile.Helpers
         /// </summary>
         public static PlatformOrigin GetPlatformOrigin()
         {
-            PlatformOrigin platformOrigin = PlatformOrigin.None;
+            PlatformOrigin platformOrigin = PlatformOrigin.Unknown;
             switch (Device.RuntimePlatform)
             {
                 case Device.Android:
-                    platformOrigin = PlatformOrigin.Android;
+                    platformOrigin = PlatformOrigin.MobileAndroid;
                     break;
 
                 case Device.iOS:
-                    platformOrigin = PlatformOrigin.Ios;
+                    platformOrigin = PlatformOrigin.MobileiOS;
                     break;
 
                 default:
-                    platformOrigin = PlatformOrigin.Web;
+                    platformOrigin = PlatformOrigin.WebGarlarel;
                     break;
             }
 

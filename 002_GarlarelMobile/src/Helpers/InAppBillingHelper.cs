@@ -125,5 +125,49 @@ namespace Garlarel.Mobile.Helpers
 
             return false;
         }
+
+        /// <summary>
+        /// Consumes every consumable purchase. Returns false when not connected, when one is not
+        /// consumed or on any exception.
+        /// </summary>
+        public static async Task<bool> ConsumeAllStandardItems()
+        {
+            var billing = CrossInAppBilling.Current;
+
+            try
+            {
+                var connected = await billing.ConnectAsync(true);
+
+                if (!connected)
+                {
+                    return false;
+                }
+
+                var purchases = await billing.GetPurchasesAsync(ItemType.InAppPurchaseConsumable);
+                foreach (var purchase in purchases)
+                {
+                    if (!await billing.ConsumePurchaseAsync(purchase.ProductId, purchase.PurchaseToken))
+                    {
+                        return false;
+                    }
+                }
+
+                return true;
+            }
+            catch (InAppBillingPurchaseException)
+            {
+
+            }
+            catch (System.Exception)
+            {
+               
+            }
+            finally
+            {
+                await billing.DisconnectAsync();
+            }
+
+            return false;
+        }
     }
 }

@@ -34,6 +34,7 @@ namespace Garlarel.Mobile.Helpers
         private const string AccessTokenKey = "AccessToken";
         private const string UserLicenceIdKey = "UserLicenceId";
         private const string IsPremiumUserKey = "IsPremiumUser";
+        private const string IsOldPremiumUserKey = "IsOldPremiumUser";
         private const string HasInAppPendingTransactionKey = "HasInAppPendingTransaction";
         private const string InAppPendingPurchaseTokenKey = "InAppPendingPurchaseToken";
         private const string LastSyncKey = "LastSync";
@@ -113,6 +114,12 @@ namespace Garlarel.Mobile.Helpers
         {
             get => AppSettings.GetValueOrDefault(IsPremiumUserKey, false);
             set => AppSettings.AddOrUpdateValue(IsPremiumUserKey, value);
+        }
+
+        public static bool IsOldPremiumUser
+        {
+            get => AppSettings.GetValueOrDefault(IsOldPremiumUserKey, false);
+            set => AppSettings.AddOrUpdateValue(IsOldPremiumUserKey, value);
         }
 
         public static bool HasInAppPendingTransaction

@@ -25,7 +25,7 @@ namespace Garlarel.Mobile.Services
 			{
 				OnAuthentication(tokenResponse.access_token);
 				Settings.AccessToken = tokenResponse.access_token;
-				var profile = await _dataService.GetUserProfileAsync(fromRemoteOnly: true);
+				var profile = await _dataService.GetUserProfileAsync(true);
 
 				if (profile == null || profile.IsAnonymous)
 					return false;
@@ -120,7 +120,7 @@ namespace Garlarel.Mobile.Services
 
 			OnAuthentication(tokenResponse.access_token);
 			Helpers.Settings.AccessToken = tokenResponse.access_token;
-			var profile = await _dataService.GetUserProfileAsync(fromRemoteOnly: true);
+			var profile = await _dataService.GetUserProfileAsync(true);
 
 			if (profile == null)
 				return false;

@@ -37,7 +37,7 @@ namespace Garlarel.Mobile.Services
             }
             else
             {
-                var chaptersWithQuestions = await Client.GetChaptersWithQuestions();
+                var chaptersWithQuestions = await Client.GetChaptersWithQuestions(Settings.UserLicenceId);
                 questions = chaptersWithQuestions.SelectMany(c => c.Questions).Distinct().ToList();
             }
             return questions;
@@ -80,7 +80,7 @@ namespace Garlarel.Mobile.Services
         {
             var simulator = new SimulatorDto();
 
-            simulator = await Client.StartSmartExamSimulator();
+            simulator = await Client.StartSmartExamSimulator(Settings.UserLicenceId);
 
             var returnedQuestions = simulator?.Questions;
 
@@ -91,7 +91,7 @@ namespace Garlarel.Mobile.Services
         {
             var simulator = new SimulatorDto();
 
-            simulator = await Client.StartUltimateExamSimulator();
+            simulator = await Client.StartUltimateExamSimulator(Settings.UserLicenceId);
 
             var returnedQuestions = simulator?.Questions;
 
@@ -107,7 +107,7 @@ namespace Garlarel.Mobile.Services
             List<ChapterDto> chapters;
             if (IsConnected())
             {
-                chapters = await Client.GetChapters();
+                chapters = await Client.GetChapters(Settings.UserLicenceId);
                 await _storageService.SaveAsync("chapters", chapters);
             }
             else
@@ -189,7 +189,7 @@ namespace Garlarel.Mobile.Services
             List<BookmarksDto> bookmarks;
             if (IsConnected())
             {
-                bookmarks = await Client.GetBookmarks();
+                bookmarks = await Client.GetBookmarks(Settings.UserLicenceId);
                 await _storageService.SaveAsync("bookmarks", bookmarks);
             }
             else
@@ -322,7 +322,7 @@ namespace Garlarel.Mobile.Services
             SimulatorsHistoryDto simulatorsHistory;
             if (IsConnected())
             {
-                simulatorsHistory = await Client.GetExamsHistory();
+                simulatorsHistory = await Client.GetSimulatorsHistory(SimulatorTypeDto.Examen);
                 await _storageService.SaveAsync("simulators_history", simulatorsHistory);
             }
             else

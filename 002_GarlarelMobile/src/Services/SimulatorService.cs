@@ -240,20 +240,20 @@ namespace Garlarel.Mobile.Services
                 switch (Device.RuntimePlatform)
                 {
                     case "Android":
-                        platformOrigin = PlatformOrigin.Android;
+                        platformOrigin = PlatformOrigin.MobileAndroid;
                         break;
                     case "iOS":
-                        platformOrigin = PlatformOrigin.Ios;
+                        platformOrigin = PlatformOrigin.MobileiOS;
                         break;
                     default:
-                        platformOrigin = PlatformOrigin.Mobile;
+                        platformOrigin = PlatformOrigin.MobileUnknow;
                         break;
                 }
 
                 var simulatorLog = new SimulatorLogDto
                 {
                     SimulatorType = SimulatorType,
-                    SimulatorOrigin = platformOrigin,
+                    SimulatorOrigin = SimulatorOriginDto.Mobile,
                     EntityId = EntityId,
                     Score = result.Score,
                     IsASuccess = result.IsASuccess,
@@ -295,7 +295,7 @@ namespace Garlarel.Mobile.Services
 
             switch (SimulatorType)
             {
-                case SimulatorTypeDto.Free:
+                case SimulatorTypeDto.Examen:
                     questions = await _dataService.GetQuestionsAsync();
                     // SmartExam and UltimateExam keep every question they receive. A type not
                     // listed here yields an empty set.
@@ -305,15 +305,15 @@ namespace Garlarel.Mobile.Services
                     questions = await _dataService.GetQuestionsByChapterAsync(EntityId);
                     questionsAmount = _nbrOfQuestionsForExercice;
                     break;
-                case SimulatorTypeDto.Priority:
+                case SimulatorTypeDto.Priorities:
                     questions = await _dataService.GetPrioritiesQuestionsAsync();
                     questionsAmount = _nbrOfQuestionsForPriorities;
                     break;
-                case SimulatorTypeDto.SmartExam:
+                case SimulatorTypeDto.Smart:
                     questions = await _dataService.GetSmartExamQuestionsAsync();
                     questionsAmount = questions.Count;
                     break;
-                case SimulatorTypeDto.UltimateExam:
+                case SimulatorTypeDto.Ultimate:
                     questions = await _dataService.GetUltimateExamQuestionsAsync();
                     questionsAmount = questions.Count;
                     break;
@@ -328,8 +328,8 @@ namespace Garlarel.Mobile.Services
                 // exam instead takes evenly spaced questions, the same ones for the same source
                 // list. For example, 120 questions with 40 wanted gives a step of 3 and indices 0,
                 // 3, …, 117.
-                if ((UserProfile.IsPremium && (SimulatorType == SimulatorTypeDto.Free))
-                    || SimulatorType != SimulatorTypeDto.Free)
+                if ((UserProfile.IsPremium && (SimulatorType == SimulatorTypeDto.Examen))
+                    || SimulatorType != SimulatorTypeDto.Examen)
                     questions = questions.OrderBy(x => rnd.Next()).ToList();
                 else
                 {
@@ -378,7 +378,7 @@ namespace Garlarel.Mobile.Services
                     score++;
 
                 // -4 for serious error (exam and smart exam only)
-                else if ((new List<SimulatorTypeDto>{ SimulatorTypeDto.Free, SimulatorTypeDto.SmartExam, SimulatorTypeDto.UltimateExam }).Contains(SimulatorType) && log.IsSerious)
+                else if ((new List<SimulatorTypeDto>{ SimulatorTypeDto.Examen, SimulatorTypeDto.Smart, SimulatorTypeDto.Ultimate }).Contains(SimulatorType) && log.IsSerious)
                     score -= 4;
             }
 
@@ -389,15 +389,15 @@ namespace Garlarel.Mobile.Services
             // Only exam types get per-chapter details. For other types the list stays empty.
             switch (SimulatorType)
             {
-                case SimulatorTypeDto.Free:
+                case SimulatorTypeDto.Examen:
                     isASuccess = score >= Licence.NbrToSucceed;
                     details = await GetResultDetails();
                     break;
-                case SimulatorTypeDto.SmartExam:
+                case SimulatorTypeDto.Smart:
                     isASuccess = score >= _nbrToSucceedForSmart;
                     details = await GetResultDetails();
                     break;
-                case SimulatorTypeDto.UltimateExam:
+                case SimulatorTypeDto.Ultimate:
                     isASuccess = score >= Licence.NbrToSucceed;
                     details = await GetResultDetails();
                     break;
@@ -407,7 +407,7 @@ namespace Garlarel.Mobile.Services
                     break;
 
                 // Série de priorités
-                case SimulatorTypeDto.Priority:
+                case SimulatorTypeDto.Priorities:
                     isASuccess = score >= _nbrToSucceedForPriorities;
                     break;
             }

@@ -98,7 +98,7 @@ namespace Garlarel.Mobile.Services
         private async Task SyncChaptersAsync()
     {
         // Get chapters with questions 
-        var chaptersDto = await Client.GetChaptersWithQuestions();
+        var chaptersDto = await Client.GetChaptersWithQuestions(Settings.UserLicenceId);
         if (chaptersDto != null)
         {
             var questions = chaptersDto.SelectMany(c => c.Questions)
@@ -122,7 +122,7 @@ namespace Garlarel.Mobile.Services
     private async Task SyncUltimateQuestionsAsync()
     {
         // Get Ultimate Questions
-        var questions = await Client.GetUltimateQuestions();
+        var questions = await Client.GetUltimateQuestions(Settings.UserLicenceId);
         await _storageService.SaveAsync("questions_ultimate", questions);
     }
 
@@ -135,7 +135,7 @@ namespace Garlarel.Mobile.Services
     private async Task SyncBookmarksAsync()
     {
         // Get Bookmarks
-        var bookmarks = await Client.GetBookmarks();
+        var bookmarks = await Client.GetBookmarks(Settings.UserLicenceId);
         await _storageService.SaveAsync("bookmarks", bookmarks);
     }
 

@@ -67,7 +67,7 @@ namespace Garlarel.Mobile.ViewModels
             // Reads the setting at tap time instead of the snapshot, so a purchase made since the
             // last load opens the chapter immediately.
             if (chapter.IsLimited == false || Garlarel.Mobile.Helpers.Settings.IsPremiumUser)
-                await NavigationService.NavigateToAsync<SimulatorViewModel>(SimulatorTypeDto.Chapter, chapter.Id);
+                await NavigationService.NavigateToAsync<SimulatorViewModel>(SimulatorTypeDto.Exercice, chapter.Id);
             else
                 await NavigationService.NavigateToAsync<PaymentPlansViewModel>();
         }

@@ -171,7 +171,7 @@ namespace Garlarel.Mobile.ViewModels
                 }
                 if (simulate)
                 {
-                    await NavigationService.NavigateToAsync<SimulatorViewModel>(SimulatorTypeDto.Succeed, chapterResult.ChapterId);
+                    await NavigationService.NavigateToAsync<SimulatorViewModel>(SimulatorTypeDto.Exercice, chapterResult.ChapterId);
                 }
                 else
                 {
@@ -191,7 +191,7 @@ namespace Garlarel.Mobile.ViewModels
             }
         }
 
-        private async Task OpenPrioritiesGames() => await NavigationService.NavigateToAsync<SimulatorViewModel>(SimulatorTypeDto.PriceyIssues);
+        private async Task OpenPrioritiesGames() => await NavigationService.NavigateToAsync<SimulatorViewModel>(SimulatorTypeDto.Priorities);
 
         private async Task OpenDistancesTrainingGame() => await NavigationService.NavigateToAsync<DistancesTrainingViewModel>();
 

@@ -1,9 +1,7 @@
 using Garlarel.Mobile.Resx;
 using Garlarel.Mobile.Services;
-using Garlarel.SDK.Database;
 using Garlarel.SDK.Exceptions.Requests;
 using Garlarel.SDK.Models;
-using Garlarel.SDK.Services.Interfaces;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -154,6 +152,28 @@ namespace Garlarel.Mobile.ViewModels
                 }
             }
             catch (Exception) { }
+        }
+
+        private async Task StartPack(int planId, string message)
+        {
+            try
+            {
+                _profile = await DataService.GetUserProfileAsync(false);
+                if (_profile.IsAnonymous)
+                {
+                    RegisterUserBeforePurchase(message);
+                }
+                else if (await _inAppService.PurshaseAccess(await DataService.GetPaymentPlanAsync(planId)) && Helpers.Settings.IsPremiumUser)
+                {
+                    MessagingCenter.Send(this, "IsUserProfileUpdated");
+                    await NavigationService.NavigateBackAsync();
+                }
+            }
+            catch (Exception) { }
+            finally
+            {
+                EndLoading();
+            }
         }
 
         private async void EndLoading()

@@ -6,7 +6,6 @@ using Garlarel.Mobile.Views;
 using Garlarel.Mobile.Resx;
 using Garlarel.Mobile.Services;
 using Rg.Plugins.Popup.Services;
-using Garlarel.SDK.Database;
 using System.Diagnostics;
 using Garlarel.SDK.Exceptions.Requests;
 

@@ -40,8 +40,8 @@ namespace Garlarel.Mobile.ViewModels
 			}
 		}
 
-		private Garlarel.SDK.Models.LicenceDto _licence;
-		public Garlarel.SDK.Models.LicenceDto Licence
+		private Garlarel.SDK.Models.LicenceCategoryDto _licence;
+		public Garlarel.SDK.Models.LicenceCategoryDto Licence
 		{
 			get => _licence;
 			set
@@ -160,7 +160,7 @@ namespace Garlarel.Mobile.ViewModels
 
 				// Updating user profile
 				Profile = await DataService.GetUserProfileAsync(false);
-				ShowReactivateButton = await _inAppService.CheckIfInAppToReactivate(Profile);
+				ShowReactivateButton = _inAppService.CheckForPendingPurchase();
 
 				if (Settings.IsOldPremiumUser)
 				{
@@ -173,7 +173,7 @@ namespace Garlarel.Mobile.ViewModels
 					ShowConnectionBloc = Profile.IsAnonymous && !ShowReactivateButton;
 				}
 
-				var licenceResource = await DataService.GetCurrentLicenceAsync();
+				var licenceResource = await DataService.GetCurrentLicenceCategoryAsync();
 
 				if (licenceResource != null)
 				{
@@ -230,7 +230,7 @@ namespace Garlarel.Mobile.ViewModels
 
 		private async Task ReactivatePlanFromInApp()
 		{
-			if (await _inAppService.ReactivatePlanFromInApp(Profile))
+			if (await _inAppService.UpdateUserPremiumState())
 			{
 				await ExecuteLoadProfileCommand();
 			}
@@ -302,7 +302,7 @@ namespace Garlarel.Mobile.ViewModels
 				if (await InAppBillingHelper.ConsumeAllStandardItems())
 				{
 					await ExecuteLoadProfileCommand();
-					var shouldShow = await _inAppService.CheckIfInAppToReactivate(Profile);
+					var shouldShow = _inAppService.CheckForPendingPurchase();
 					ShowReactivateButton = shouldShow;
 					await Application.Current.MainPage.DisplayAlert("Suppression réussie", "Vos achats InApp ont été supprimés", "Ok");
 				}

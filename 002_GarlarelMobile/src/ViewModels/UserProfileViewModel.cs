@@ -285,7 +285,7 @@ namespace Garlarel.Mobile.ViewModels
 
         String GetRemainingMessage()
         {
-            var endDate = Profile.PremiumEndDate.Value;
+            var endDate = Profile.PremiumExpirationDate.Value;
             var remainingMessage = "";
             if (endDate.Date == DateTime.Today)
             {

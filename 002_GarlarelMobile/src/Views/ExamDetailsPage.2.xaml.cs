@@ -261,13 +261,7 @@ namespace Garlarel.Mobile.Views {
 
             extendedListView.Header = header;
 
-            var itemTemplate = new DataTemplate();
-            var templateLoader = new ItemTemplateLoader {
-                parentValues = new object[] { itemTemplate, extendedListView, this },
-                root = this
-            };
-            ((IDataTemplate)itemTemplate).LoadTemplate = templateLoader.LoadDataTemplate;
-            extendedListView.ItemTemplate = itemTemplate;
+            extendedListView.ItemTemplate = CreateElementTemplate();
 
             Content = extendedListView;
         }

@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace Garlarel.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ExamDetailsPage : BaseView, INavigable
     {
-        public ExamDetailsPage()
-        {
-            InitializeComponent();
-        }
-
         private static DataTemplate CreateElementTemplate()
         {
             return new DataTemplate(() =>

@@ -1,11 +1,7 @@
-using Syncfusion.XForms.Buttons;
-using Syncfusion.XForms.PopupLayout;
 using Syncfusion.XForms.ProgressBar;
 using Garlarel.Mobile.Helpers;
 using Garlarel.Mobile.ViewModels;
 using Garlarel.Mobile.Interfaces;
-using Garlarel.Mobile.Extensions;
-using Garlarel.Mobile.Dependencies;
 
 using Xamarin.Forms;
 using Xamarin.Forms.PancakeView;
@@ -21,7 +17,6 @@ namespace Garlarel.Mobile.Views
 
         private void InitializeComponent()
         {
-            BrowseItemsPage = this;
             BackgroundColor = GetResource<Color>("LightBackgroundColor");
 
             var rootGrid = new Grid();
@@ -50,7 +45,7 @@ namespace Garlarel.Mobile.Views
 
             rootGrid.Children.Add(new ScrollView { Content = contentStack });
 
-            notConnectedBloc = CreateOfflineBloc();
+            var notConnectedBloc = CreateOfflineBloc();
             rootGrid.Children.Add(notConnectedBloc);
 
             Content = rootGrid;

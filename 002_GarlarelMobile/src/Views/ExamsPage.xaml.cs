@@ -1,4 +1,3 @@
-using Garlarel.Mobile.Extensions;
 using Garlarel.Mobile.Interfaces;
 using Garlarel.Mobile.ViewModels;
 using Garlarel.SDK.Models;

@@ -12,7 +12,7 @@ using Xamarin.Forms.Xaml;
 namespace Garlarel.Mobile.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MainPage : TabbedPage, INavigable
+    public partial class MainPage : Xamarin.Forms.TabbedPage, INavigable
     {
         public PageType PageType { get; set; }
 

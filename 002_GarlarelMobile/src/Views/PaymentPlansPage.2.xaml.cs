@@ -7,7 +7,6 @@ using Xamarin.Forms.PancakeView;
 
 namespace Garlarel.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PaymentPlansPage : BaseView, INavigable
     {
         static readonly Color PromoColor = Color.FromHex("#FF5249");
@@ -15,11 +14,6 @@ namespace Garlarel.Mobile.Views
         static readonly Color PendingColor = Color.FromHex("#FF7979");
 
         PancakeView premiumBloc;
-
-        public PaymentPlansPage()
-        {
-            InitializeComponent();
-        }
 
         protected override void OnAppearing()
         {

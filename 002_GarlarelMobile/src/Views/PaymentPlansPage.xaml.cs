@@ -1,6 +1,5 @@
 using Garlarel.Mobile.Interfaces;
 using Garlarel.Mobile.Models;
-using Garlarel.Mobile.Views.SubscriptionForms;
 using Garlarel.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

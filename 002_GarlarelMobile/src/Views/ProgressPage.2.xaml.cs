@@ -233,14 +233,7 @@ namespace Garlarel.Mobile.Views
             advisesHeader.Children.Add(advisesSubtitle);
             advisesList.Header = advisesHeader;
 
-            var adviseTemplate = new DataTemplate();
-            var adviseTemplateLoader = new AdviseItemTemplate
-            {
-                parentValues = new object[] { adviseTemplate, advisesList, progressGrid, mainLayout, this },
-                root = this
-            };
-            adviseTemplate = new DataTemplate(adviseTemplateLoader.LoadDataTemplate);
-            advisesList.ItemTemplate = adviseTemplate;
+            advisesList.ItemTemplate = CreateAdviseTemplate();
             progressGrid.Children.Add(advisesList);
 
             var offlineBloc = new PancakeView

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Garlarel.Mobile.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ProgressPage : BaseView, INavigable
     {
         private static DataTemplate CreateAdviseTemplate()

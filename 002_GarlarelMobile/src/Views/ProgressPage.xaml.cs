@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Garlarel.Mobile.ViewModels;
 using Garlarel.Mobile.Interfaces;
-using Garlarel.SDK.Application;
 
 namespace Garlarel.Mobile.Views
 {

@@ -1,7 +1,5 @@
 using Garlarel.Mobile.Interfaces;
-using Garlarel.Mobile.Utilities;
 using Garlarel.Mobile.ViewModels;
-using Garlarel.Mobile.Views.Custom;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

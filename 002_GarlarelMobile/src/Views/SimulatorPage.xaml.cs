@@ -2,7 +2,6 @@ using Garlarel.Mobile.Controls;
 using Garlarel.Mobile.Interfaces;
 using Garlarel.Mobile.Services;
 using Garlarel.Mobile.ViewModels;
-using Syncfusion.SfChat.XForms;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

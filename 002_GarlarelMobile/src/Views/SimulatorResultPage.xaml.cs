@@ -19,6 +19,7 @@ namespace Garlarel.Mobile.Views
          public SimulatorResultPage()
         {
             InitializeComponent();
+            DetailsListView.ItemTemplate = CreateResultDetailsTemplate();
 
             BindingContext = new SimulatorResultViewModel();
 

@@ -1,9 +1,7 @@
 using Garlarel.Mobile.Controls;
-using Garlarel.Mobile.Core;
 using Garlarel.Mobile.Interfaces;
 using Garlarel.Mobile.Models;
 using Garlarel.Mobile.ViewModels;
-using Garlarel.SDK.Core.Common;
 using Garlarel.SDK.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;

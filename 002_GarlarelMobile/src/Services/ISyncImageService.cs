@@ -1,0 +1,6 @@
+namespace Garlarel.Mobile.Services
+{
+    public interface ISyncImageService : ISyncService
+    {
+    }
+}
