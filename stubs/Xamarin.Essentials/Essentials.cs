@@ -70,7 +70,7 @@ namespace Xamarin.Essentials
     {
         public static Task OpenAsync(Uri uri)
         {
-            DeviceHost.Show(uri.ToString());
+            DeviceHost.Show(uri.OriginalString);
             return Task.CompletedTask;
         }
     }

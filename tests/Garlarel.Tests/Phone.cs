@@ -28,11 +28,11 @@ namespace Garlarel.Tests
             Settle();
         }
 
-        // Settles until no activity indicator runs any more.
+        // Settles until no activity indicator runs any more, or an alert or question waits for an answer.
         void Settle()
         {
             var watch = System.Diagnostics.Stopwatch.StartNew();
-            do _looper.Settle(); while (Screen.Contains("(loading...)") && watch.ElapsedMilliseconds < 20000);
+            do _looper.Settle(); while (Screen.Contains("(loading...)") && !Screen.Contains("+---") && watch.ElapsedMilliseconds < 20000);
         }
 
         public string Screen => _screen.Render();

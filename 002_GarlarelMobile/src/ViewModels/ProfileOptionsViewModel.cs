@@ -86,7 +86,6 @@ namespace Garlarel.Mobile.ViewModels
                 await DependencyService.Get<IUserService>().LogoutAsync();
                 await NavigationService.NavigateToMainAsync<IntroductionViewModel>();
                 await PopupNavigation.Instance.PopAsync();
-                await NavigationService.NavigateBackToRootAsync();
             }
             else
             {

@@ -78,9 +78,14 @@ namespace Garlarel.Mobile.ViewModels
                     Settings.Username = Email;
                     Settings.Password = "";
                     await DataService.GetUserProfileAsync(true);
-                    await NavigationService.NavigateBackAsync();
-                    if (_purchaseMessage != null)
-                        MessagingCenter.Send(this, _purchaseMessage);
+                    if (_purchaseMessage == null)
+                    {
+                        await NavigationService.NavigateBackAsync();
+                        return;
+                    }
+                    // Back to the plans, where the purchase goes on.
+                    await NavigationService.ClosePageAsync();
+                    MessagingCenter.Send(this, _purchaseMessage);
                 }
                 else
                 {

@@ -153,10 +153,12 @@ namespace Garlarel.Mobile.ViewModels
 
         private async Task FinishSimulator()
         {
+            // The timer and an answer may both end the last question: the series ends once.
+            if (IsRefreshing)
+                return;
             OnSimulatorCompleted?.Invoke(this, EventArgs.Empty);
             IsRefreshing = true;
             var result = await _simulatorService.FinishSimulator();
-            IsRefreshing = false;
             await NavigationService.NavigateToAsync<SimulatorResultViewModel>(result, _previousScore);
             // The finished series is not kept under the result page.
             await NavigationService.RemoveLastFromBackStackAsync();
