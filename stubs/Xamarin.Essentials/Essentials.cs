@@ -16,7 +16,7 @@ namespace Xamarin.Essentials
         public static int MainThreadId { get; set; }
     }
 
-    public enum NetworkAccess { None, Internet }
+    public enum NetworkAccess { None = 1, Internet = 4 }
 
     public static class Connectivity
     {
@@ -75,7 +75,7 @@ namespace Xamarin.Essentials
         }
     }
 
-    public enum EmailBodyFormat { Html }
+    public enum EmailBodyFormat { Html = 1 }
 
     public class EmailMessage
     {
@@ -103,8 +103,17 @@ namespace Xamarin.Essentials
     {
         public static string Manufacturer => "DeviceHost";
         public static string Model => Environment.MachineName;
-        public static string Platform => "Android";
+        public static DevicePlatform Platform => new DevicePlatform("Android");
         public static string VersionString => Environment.OSVersion.VersionString;
+    }
+
+    public readonly struct DevicePlatform
+    {
+        readonly string name;
+
+        internal DevicePlatform(string name) => this.name = name;
+
+        public override string ToString() => name ?? string.Empty;
     }
 
     public class WebAuthenticatorResult
