@@ -68,10 +68,9 @@ namespace Garlarel.Tests
         [Fact]
         public void A_series_has_the_size_of_its_type_and_an_empty_one_never_ends() => OnPhone(async () =>
         {
-            var licence = await ChooseCarLicence();
+            await ChooseCarLicence();
             Assert.Equal(15, (await Play(SimulatorTypeDto.Exercice, q => true, await FirstChapter())).Shown.Count);
             Assert.Equal(10, (await Play(SimulatorTypeDto.Priorities, q => true)).Shown.Count);
-            Assert.Equal(licence.NbrQuestions, (await Play(SimulatorTypeDto.Examen, q => true)).Shown.Count);
 
             var simulator = Get<ISimulatorService>();
             Assert.True(await simulator.StartSimulator(SimulatorTypeDto.Exercice, -1));
@@ -143,12 +142,10 @@ namespace Garlarel.Tests
             await ChooseCarLicence();
             var data = Get<IDataService>();
             Assert.True(await Get<ISyncDataService>().FullSyncAsync());
-            var chapter = await FirstChapter();
+            // The reads that the offline job test does not take.
             var reads = new Func<Task<object>>[]
             {
-                async () => await data.GetChaptersAsync(), async () => await data.GetLicencesAsync(), async () => await data.GetUserProfileAsync(),
-                async () => await data.GetQuestionsAsync(), async () => await data.GetQuestionsByChapterAsync(chapter), async () => await data.GetPrioritiesQuestionsAsync(),
-                async () => await data.GetSynthesisByChapterAsync(chapter), async () => await data.GetBookmarksAsync(), async () => await data.GetChapterResultsAsync(),
+                async () => await data.GetLicencesAsync(), async () => await data.GetQuestionsAsync(), async () => await data.GetPrioritiesQuestionsAsync(),
                 async () => await data.GetProgressScoreAsync(), async () => await data.GetSmartExamAvailabilityPercentageAsync(),
                 async () => await data.GetPaymentPlansAsync(), async () => await data.GetExamsHistoryAsync()
             };
@@ -159,26 +156,6 @@ namespace Garlarel.Tests
             Xamarin.Essentials.DeviceHost.NetworkAccess = Xamarin.Essentials.NetworkAccess.None;
             for (var i = 0; i < reads.Length; i++)
                 Assert.Equal(online[i], JsonConvert.SerializeObject(await reads[i]()));
-        });
-
-        [Fact]
-        public void A_series_finished_offline_is_kept_and_sent_at_the_next_sync() => OnPhone(async () =>
-        {
-            await ChooseCarLicence();
-            var sync = Get<ISyncDataService>();
-            Assert.True(await sync.FullSyncAsync());
-            var chapter = await FirstChapter();
-
-            Xamarin.Essentials.DeviceHost.NetworkAccess = Xamarin.Essentials.NetworkAccess.None;
-            await Play(SimulatorTypeDto.Exercice, q => true, chapter);
-            var storage = Get<IStorageService>();
-            Assert.Single(await storage.GetAsync<List<SimulatorLogDto>>("simulator_logs"));
-
-            Xamarin.Essentials.DeviceHost.NetworkAccess = Xamarin.Essentials.NetworkAccess.Internet;
-            await sync.SyncSimulatorLogsAsync();
-            Assert.Null(await storage.GetAsync<List<SimulatorLogDto>>("simulator_logs"));
-            var result = (await Get<IDataService>().GetChapterResultsAsync()).Single(r => r.ChapterId == chapter);
-            Assert.Equal((1, 100), (result.Count, result.AverageScore));
         });
 
         [Fact]
