@@ -13,12 +13,64 @@ namespace Garlarel.Mobile.ViewModels
     public class ExamDetailsViewModel : BaseViewModel
     {
         public ObservableCollection<SimpleListElement> ExamResults { get; } = new ObservableCollection<SimpleListElement>();
-        public bool HasHistory { get; private set; }
+
+        private bool _hasHistory;
+        public bool HasHistory
+        {
+            get => _hasHistory;
+            set
+            {
+                _hasHistory = value;
+                OnPropertyChanged(nameof(HasHistory));
+                OnPropertyChanged(nameof(HasNoHistory));
+            }
+        }
+
         public bool HasNoHistory => !HasHistory;
-        public bool IsPremiumUser { get; private set; }
-        public Color AverageColor { get; private set; }
-        public string AverageMessage { get; private set; }
-        public string CountMessage { get; private set; }
+
+        private bool _isPremiumUser;
+        public bool IsPremiumUser
+        {
+            get => _isPremiumUser;
+            set
+            {
+                _isPremiumUser = value;
+                OnPropertyChanged(nameof(IsPremiumUser));
+            }
+        }
+
+        private Color _averageColor;
+        public Color AverageColor
+        {
+            get => _averageColor;
+            set
+            {
+                _averageColor = value;
+                OnPropertyChanged(nameof(AverageColor));
+            }
+        }
+
+        private string _averageMessage;
+        public string AverageMessage
+        {
+            get => _averageMessage;
+            set
+            {
+                _averageMessage = value;
+                OnPropertyChanged(nameof(AverageMessage));
+            }
+        }
+
+        private string _countMessage;
+        public string CountMessage
+        {
+            get => _countMessage;
+            set
+            {
+                _countMessage = value;
+                OnPropertyChanged(nameof(CountMessage));
+            }
+        }
 
         public Command OpenPayementsCommand { get; }
         public Command OpenSimulatorCommand { get; }
@@ -57,7 +109,6 @@ namespace Garlarel.Mobile.ViewModels
             finally
             {
                 IsBusy = false;
-                OnPropertyChanged(string.Empty);
             }
         }
     }

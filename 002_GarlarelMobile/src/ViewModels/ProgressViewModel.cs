@@ -15,17 +15,111 @@ namespace Garlarel.Mobile.ViewModels
 {
     public class ProgressViewModel : BaseViewModel
     {
-        public bool HasProgress { get; private set; }
+        private bool _hasProgress;
+        public bool HasProgress
+        {
+            get => _hasProgress;
+            set
+            {
+                _hasProgress = value;
+                OnPropertyChanged(nameof(HasProgress));
+                OnPropertyChanged(nameof(HasNoProgress));
+            }
+        }
+
         public bool HasNoProgress => !HasProgress;
-        public int SuccessAverage { get; private set; }
-        public int SuccessAverageFake { get; private set; }
+
+        private int _successAverage;
+        public int SuccessAverage
+        {
+            get => _successAverage;
+            set
+            {
+                _successAverage = value;
+                OnPropertyChanged(nameof(SuccessAverage));
+                OnPropertyChanged(nameof(SuccessInfo));
+            }
+        }
+
+        private int _successAverageFake;
+        public int SuccessAverageFake
+        {
+            get => _successAverageFake;
+            set
+            {
+                _successAverageFake = value;
+                OnPropertyChanged(nameof(SuccessAverageFake));
+            }
+        }
+
         public string SuccessInfo => $"{SuccessAverage}%";
-        public LicenceCategoryDto Licence { get; private set; }
-        public UserProfile Profile { get; private set; }
-        public string RemainingDaysMessage { get; private set; }
-        public bool ShowAccount { get; private set; }
-        public bool ShowPromo { get; private set; }
-        public bool IsOffline { get; private set; }
+
+        private LicenceCategoryDto _licence;
+        public LicenceCategoryDto Licence
+        {
+            get => _licence;
+            set
+            {
+                _licence = value;
+                OnPropertyChanged(nameof(Licence));
+            }
+        }
+
+        private UserProfile _profile;
+        public UserProfile Profile
+        {
+            get => _profile;
+            set
+            {
+                _profile = value;
+                OnPropertyChanged(nameof(Profile));
+            }
+        }
+
+        private string _remainingDaysMessage;
+        public string RemainingDaysMessage
+        {
+            get => _remainingDaysMessage;
+            set
+            {
+                _remainingDaysMessage = value;
+                OnPropertyChanged(nameof(RemainingDaysMessage));
+            }
+        }
+
+        private bool _showAccount;
+        public bool ShowAccount
+        {
+            get => _showAccount;
+            set
+            {
+                _showAccount = value;
+                OnPropertyChanged(nameof(ShowAccount));
+            }
+        }
+
+        private bool _showPromo;
+        public bool ShowPromo
+        {
+            get => _showPromo;
+            set
+            {
+                _showPromo = value;
+                OnPropertyChanged(nameof(ShowPromo));
+            }
+        }
+
+        private bool _isOffline;
+        public bool IsOffline
+        {
+            get => _isOffline;
+            set
+            {
+                _isOffline = value;
+                OnPropertyChanged(nameof(IsOffline));
+            }
+        }
+
         public ObservableCollection<ProgressAdvise> AdvisesList { get; } = new ObservableCollection<ProgressAdvise>();
 
         public Command<ProgressAdvise> OpenAdviseCommand { get; }
@@ -71,7 +165,6 @@ namespace Garlarel.Mobile.ViewModels
             finally
             {
                 IsBusy = false;
-                OnPropertyChanged(string.Empty);
             }
         }
 

@@ -14,22 +14,181 @@ namespace Garlarel.Mobile.ViewModels
     {
         private SimulatorResultDto _result;
 
-        public string ResultImage { get; private set; }
-        public string ResultMessage { get; private set; }
-        public string ScoreMessage { get; private set; }
-        public string CommentMessage { get; private set; }
-        public List<SimulatorResultDetailsDto> Details { get; private set; }
-        public bool ShowQuestionsOrigin { get; private set; }
-        public bool ShowProgression { get; private set; }
-        public string ProgressionMessage { get; private set; }
-        public ProgressResultInfo ProgressInfo { get; private set; }
-        public bool ShowUltimateMessage { get; private set; }
-        public string UltimateImage { get; private set; }
-        public string UltimateTitle { get; private set; }
-        public string UltimateMessage { get; private set; }
-        public bool ShowGameScore { get; private set; }
-        public bool ShowHighScoreMessage { get; private set; }
-        public ScoreResultInfo ScoreInfo { get; private set; }
+        private string _resultImage;
+        public string ResultImage
+        {
+            get => _resultImage;
+            set
+            {
+                _resultImage = value;
+                OnPropertyChanged(nameof(ResultImage));
+            }
+        }
+
+        private string _resultMessage;
+        public string ResultMessage
+        {
+            get => _resultMessage;
+            set
+            {
+                _resultMessage = value;
+                OnPropertyChanged(nameof(ResultMessage));
+            }
+        }
+
+        private string _scoreMessage;
+        public string ScoreMessage
+        {
+            get => _scoreMessage;
+            set
+            {
+                _scoreMessage = value;
+                OnPropertyChanged(nameof(ScoreMessage));
+            }
+        }
+
+        private string _commentMessage;
+        public string CommentMessage
+        {
+            get => _commentMessage;
+            set
+            {
+                _commentMessage = value;
+                OnPropertyChanged(nameof(CommentMessage));
+            }
+        }
+
+        private List<SimulatorResultDetailsDto> _details;
+        public List<SimulatorResultDetailsDto> Details
+        {
+            get => _details;
+            set
+            {
+                _details = value;
+                OnPropertyChanged(nameof(Details));
+            }
+        }
+
+        private bool _showQuestionsOrigin;
+        public bool ShowQuestionsOrigin
+        {
+            get => _showQuestionsOrigin;
+            set
+            {
+                _showQuestionsOrigin = value;
+                OnPropertyChanged(nameof(ShowQuestionsOrigin));
+            }
+        }
+
+        private bool _showProgression;
+        public bool ShowProgression
+        {
+            get => _showProgression;
+            set
+            {
+                _showProgression = value;
+                OnPropertyChanged(nameof(ShowProgression));
+            }
+        }
+
+        private string _progressionMessage;
+        public string ProgressionMessage
+        {
+            get => _progressionMessage;
+            set
+            {
+                _progressionMessage = value;
+                OnPropertyChanged(nameof(ProgressionMessage));
+            }
+        }
+
+        private ProgressResultInfo _progressInfo;
+        public ProgressResultInfo ProgressInfo
+        {
+            get => _progressInfo;
+            set
+            {
+                _progressInfo = value;
+                OnPropertyChanged(nameof(ProgressInfo));
+            }
+        }
+
+        private bool _showUltimateMessage;
+        public bool ShowUltimateMessage
+        {
+            get => _showUltimateMessage;
+            set
+            {
+                _showUltimateMessage = value;
+                OnPropertyChanged(nameof(ShowUltimateMessage));
+            }
+        }
+
+        private string _ultimateImage;
+        public string UltimateImage
+        {
+            get => _ultimateImage;
+            set
+            {
+                _ultimateImage = value;
+                OnPropertyChanged(nameof(UltimateImage));
+            }
+        }
+
+        private string _ultimateTitle;
+        public string UltimateTitle
+        {
+            get => _ultimateTitle;
+            set
+            {
+                _ultimateTitle = value;
+                OnPropertyChanged(nameof(UltimateTitle));
+            }
+        }
+
+        private string _ultimateMessage;
+        public string UltimateMessage
+        {
+            get => _ultimateMessage;
+            set
+            {
+                _ultimateMessage = value;
+                OnPropertyChanged(nameof(UltimateMessage));
+            }
+        }
+
+        private bool _showGameScore;
+        public bool ShowGameScore
+        {
+            get => _showGameScore;
+            set
+            {
+                _showGameScore = value;
+                OnPropertyChanged(nameof(ShowGameScore));
+            }
+        }
+
+        private bool _showHighScoreMessage;
+        public bool ShowHighScoreMessage
+        {
+            get => _showHighScoreMessage;
+            set
+            {
+                _showHighScoreMessage = value;
+                OnPropertyChanged(nameof(ShowHighScoreMessage));
+            }
+        }
+
+        private ScoreResultInfo _scoreInfo;
+        public ScoreResultInfo ScoreInfo
+        {
+            get => _scoreInfo;
+            set
+            {
+                _scoreInfo = value;
+                OnPropertyChanged(nameof(ScoreInfo));
+            }
+        }
 
         public Command GoHomeCommand { get; }
         public Command RestartCommand { get; }
@@ -79,7 +238,6 @@ namespace Garlarel.Mobile.ViewModels
                     LoadGameScore();
                     break;
             }
-            OnPropertyChanged(string.Empty);
         }
 
         private async Task LoadProgression(int previousScore)

@@ -16,12 +16,6 @@ namespace Garlarel.Mobile.ViewModels
     {
         private readonly ISimulatorService _simulatorService;
         private int _previousScore;
-        private QuestionDto _question;
-        private AnswerDto _correctAnswer, _givenAnswer;
-        private bool _isLoadingSimulator = true, _isWrong, _hasAnswerInfo, _isExam, _isRefreshing, _isSubtitled;
-        private int _questionNumber, _numberOfQuestions;
-        private double _questionProgress;
-        private string _questionTitle, _questionSubtitle;
 
         public event EventHandler OnQuestionLoaded;
         public event EventHandler OnSimulatorCompleted;
@@ -33,23 +27,157 @@ namespace Garlarel.Mobile.ViewModels
         public Command FullScreenImageCommand { get; }
         public Command GoToAsk2ErrorsCommand { get; }
 
-        public QuestionDto Question { get => _question; set { _question = value; OnPropertyChanged(nameof(Question)); } }
-        public AnswerDto CorrectAnswer { get => _correctAnswer; set { _correctAnswer = value; OnPropertyChanged(nameof(CorrectAnswer)); } }
-        public AnswerDto GivenAnswer { get => _givenAnswer; set { _givenAnswer = value; OnPropertyChanged(nameof(GivenAnswer)); } }
-        public bool IsLoadingSimulator { get => _isLoadingSimulator; set { _isLoadingSimulator = value; OnPropertyChanged(nameof(IsLoadingSimulator)); } }
-        public bool IsWrong { get => _isWrong; set { _isWrong = value; OnPropertyChanged(nameof(IsWrong)); } }
-        public bool HasAnswerInfo { get => _hasAnswerInfo; set { _hasAnswerInfo = value; OnPropertyChanged(nameof(HasAnswerInfo)); } }
-        public bool IsRefreshing { get => _isRefreshing; set { _isRefreshing = value; OnPropertyChanged(nameof(IsRefreshing)); } }
-        public bool IsSubtitled { get => _isSubtitled; set { _isSubtitled = value; OnPropertyChanged(nameof(IsSubtitled)); } }
-        public int QuestionNumber { get => _questionNumber; set { _questionNumber = value; OnPropertyChanged(nameof(QuestionNumber)); OnPropertyChanged(nameof(ProgressInfo)); } }
-        public int NumberOfQuestions { get => _numberOfQuestions; set { _numberOfQuestions = value; OnPropertyChanged(nameof(NumberOfQuestions)); OnPropertyChanged(nameof(ProgressInfo)); } }
+        private QuestionDto _question;
+        public QuestionDto Question
+        {
+            get => _question;
+            set
+            {
+                _question = value;
+                OnPropertyChanged(nameof(Question));
+            }
+        }
+
+        private AnswerDto _correctAnswer;
+        public AnswerDto CorrectAnswer
+        {
+            get => _correctAnswer;
+            set
+            {
+                _correctAnswer = value;
+                OnPropertyChanged(nameof(CorrectAnswer));
+            }
+        }
+
+        private AnswerDto _givenAnswer;
+        public AnswerDto GivenAnswer
+        {
+            get => _givenAnswer;
+            set
+            {
+                _givenAnswer = value;
+                OnPropertyChanged(nameof(GivenAnswer));
+            }
+        }
+
+        private bool _isLoadingSimulator = true;
+        public bool IsLoadingSimulator
+        {
+            get => _isLoadingSimulator;
+            set
+            {
+                _isLoadingSimulator = value;
+                OnPropertyChanged(nameof(IsLoadingSimulator));
+            }
+        }
+
+        private bool _isWrong;
+        public bool IsWrong
+        {
+            get => _isWrong;
+            set
+            {
+                _isWrong = value;
+                OnPropertyChanged(nameof(IsWrong));
+            }
+        }
+
+        private bool _hasAnswerInfo;
+        public bool HasAnswerInfo
+        {
+            get => _hasAnswerInfo;
+            set
+            {
+                _hasAnswerInfo = value;
+                OnPropertyChanged(nameof(HasAnswerInfo));
+            }
+        }
+
+        private bool _isRefreshing;
+        public bool IsRefreshing
+        {
+            get => _isRefreshing;
+            set
+            {
+                _isRefreshing = value;
+                OnPropertyChanged(nameof(IsRefreshing));
+            }
+        }
+
+        private bool _isSubtitled;
+        public bool IsSubtitled
+        {
+            get => _isSubtitled;
+            set
+            {
+                _isSubtitled = value;
+                OnPropertyChanged(nameof(IsSubtitled));
+            }
+        }
+
+        private int _questionNumber;
+        public int QuestionNumber
+        {
+            get => _questionNumber;
+            set
+            {
+                _questionNumber = value;
+                OnPropertyChanged(nameof(QuestionNumber));
+                OnPropertyChanged(nameof(ProgressInfo));
+            }
+        }
+
+        private int _numberOfQuestions;
+        public int NumberOfQuestions
+        {
+            get => _numberOfQuestions;
+            set
+            {
+                _numberOfQuestions = value;
+                OnPropertyChanged(nameof(NumberOfQuestions));
+                OnPropertyChanged(nameof(ProgressInfo));
+            }
+        }
+
         public string ProgressInfo => $"{QuestionNumber}/{NumberOfQuestions}";
-        public double QuestionProgress { get => _questionProgress; set { _questionProgress = value; OnPropertyChanged(nameof(QuestionProgress)); } }
-        public string QuestionTitle { get => _questionTitle; set { _questionTitle = value; OnPropertyChanged(nameof(QuestionTitle)); } }
-        public string QuestionSubtitle { get => _questionSubtitle; set { _questionSubtitle = value; OnPropertyChanged(nameof(QuestionSubtitle)); } }
+
+        private double _questionProgress;
+        public double QuestionProgress
+        {
+            get => _questionProgress;
+            set
+            {
+                _questionProgress = value;
+                OnPropertyChanged(nameof(QuestionProgress));
+            }
+        }
+
+        private string _questionTitle;
+        public string QuestionTitle
+        {
+            get => _questionTitle;
+            set
+            {
+                _questionTitle = value;
+                OnPropertyChanged(nameof(QuestionTitle));
+            }
+        }
+
+        private string _questionSubtitle;
+        public string QuestionSubtitle
+        {
+            get => _questionSubtitle;
+            set
+            {
+                _questionSubtitle = value;
+                OnPropertyChanged(nameof(QuestionSubtitle));
+            }
+        }
+
         public int ImageAspect => (int)Aspect.AspectFill;
 
         // Exam types run on the timer and show no correction; exercises explain each mistake.
+        private bool _isExam;
         public bool IsExam
         {
             get => _isExam;
