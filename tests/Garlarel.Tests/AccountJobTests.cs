@@ -57,12 +57,15 @@ namespace Garlarel.Tests
         [Fact]
         public void Profile_registers_after_a_mistake_then_disconnects_to_the_introduction()
         {
-            var phone = new Phone();
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            var phone = new Phone(folder);
             phone.Do("tap 1", "tap 1", "flyout", "tap 1", "tap 2", "type 1 noe@example.be", "type 2 Secret1!", "type 3 Other1!");
             Assert.Contains("Errors found on the form", phone.Do("tap 4"));
-            Assert.Contains("noe@example.be", phone.Do("type 3 Secret1!", "tap 4", "flyout", "tap 1"));
+            Assert.Contains("Your result and average are kept", phone.Do("type 3 Secret1!", "tap 4", "tab 3", "1", "tap 1"));
+            Assert.Contains("noe@example.be", phone.Do("back", "flyout", "tap 1"));
             Assert.Contains("Welcome", phone.Do("tap 6", "tap 1"));
             Assert.Empty(Settings.AccessToken);
+            Assert.False(File.Exists(Path.Combine(folder, "simulators_history.json")));
         }
 
         [Fact]
@@ -70,7 +73,8 @@ namespace Garlarel.Tests
         {
             var phone = new Phone();
             phone.Do("tap 1", "tap 1", "flyout", "tap 2");
-            Assert.Contains("Compte : Non connecté", phone.Shown);
+            var name = Settings.Username;
+            Assert.Contains($"Compte : Non connecté ({name.Substring(10, 5)}|{name.Substring(21, 5)})", phone.Shown);
             Assert.Contains("Version de l'application :", phone.Shown);
             Assert.Contains("Modèle du téléphone :", phone.Shown);
         }

@@ -350,6 +350,8 @@ namespace Garlarel.Mobile.Services
             await _storageService.RemoveAsync("smart_exam_available");
             await _storageService.RemoveAsync("syntheses");
             await _storageService.RemoveAsync("priorities");
+            await _storageService.RemoveAsync("questions_ultimate");
+            await _storageService.RemoveAsync("simulators_history");
         }
 
         public void Sync()

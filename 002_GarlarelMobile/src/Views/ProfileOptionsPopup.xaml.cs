@@ -27,11 +27,11 @@ namespace Garlarel.Mobile.Views
         private async void ButtonHelp_Clicked(object sender, EventArgs e)
         {
             string strUsername = Helpers.Settings.Username;
-            if (strUsername != null && strUsername.Length >= 25 && strUsername.StartsWith("anonymous_")) { 
-                // Both substrings need at least 25 characters, so the length check keeps them in
-                // range. The first skips the 10-character "anonymous_" prefix; on a 25-character
-                // name this keeps characters 10–14 and 20–24, so the full identifier is not shown.
-                strUsername = "Non connecté (" + strUsername.Substring(10, 5) + "|" + strUsername.Substring(20, 5) +")";
+            if (strUsername != null && strUsername.Length >= 26 && strUsername.StartsWith("anonymous_")) { 
+                // Both substrings need at least 26 characters, so the length check keeps them in
+                // range. The first skips the 10-character "anonymous_" prefix; on a 26-character
+                // name this keeps characters 10–14 and 21–25, so the full identifier is not shown.
+                strUsername = "Non connecté (" + strUsername.Substring(10, 5) + "|" + strUsername.Substring(21, 5) +")";
             }
 
             List<string> recipients = new List<string>();

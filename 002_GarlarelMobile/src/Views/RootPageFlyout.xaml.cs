@@ -23,12 +23,12 @@ namespace Garlarel.Mobile.Views
 		async void ButtonHelp_Clicked(System.Object sender, System.EventArgs e)
 		{
 			string username = Helpers.Settings.Username;
-            // Length 25 or more is what keeps both substrings in range: "anonymous_" fills indices
-            // 0–9, the first piece takes 10–14 and the second 20–24. A shorter name would throw
+            // Length 26 or more is what keeps both substrings in range: "anonymous_" fills indices
+            // 0–9, the first piece takes 10–14 and the second 21–25. A shorter name would throw
             // ArgumentOutOfRangeException.
-            if (username.Length >= 25 && username.StartsWith("anonymous_", StringComparison.Ordinal))
+            if (username.Length >= 26 && username.StartsWith("anonymous_", StringComparison.Ordinal))
 			{
-				username = "Non connecté ("+username.Substring(10,5)+"|"+ username.Substring(20,5)+")";
+				username = "Non connecté ("+username.Substring(10,5)+"|"+ username.Substring(21,5)+")";
 			}
 
 			var recipients = new System.Collections.Generic.List<string>(new[]
