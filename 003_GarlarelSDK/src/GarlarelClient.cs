@@ -26,7 +26,6 @@ namespace Garlarel.SDK
                 MaxResponseContentBufferSize = 256000, 
                 BaseAddress = new Uri(Environment.GetEnvironmentVariable("GARLAREL_API_URL") ?? _prodEnvironnementAdresse)
             };
-            language = "fr";
             if (language != "")
             {
                 HttpClient.DefaultRequestHeaders.Add("Language", language);
@@ -618,7 +617,7 @@ namespace Garlarel.SDK
         {
             try
             {
-                var response = await HttpClient.GetAsync("/api/Account/UserBotProfile/" + conversationId);
+                var response = await HttpClient.GetAsync("/api/Account/UserBotProfile/" + Uri.EscapeDataString(conversationId));
                 var content = await response.Content.ReadAsStringAsync();
 
                 return JsonConvert.DeserializeObject<UserBotProfileDto>(content);

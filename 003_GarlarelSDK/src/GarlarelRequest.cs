@@ -63,12 +63,12 @@ namespace Garlarel.SDK
                 }
                 catch (HttpRequestException httpRequestException)
                 {
-                    await SendRetry<T>(cancellationToken);
+                    if (CanRetry()) return await SendRetry<T>(cancellationToken);
                     throw new NoConnectionOnRequestException();
                 }
                 catch (System.InvalidOperationException invalidOperationException) 
                 {
-                    await SendRetry<T>(cancellationToken);
+                    if (CanRetry()) return await SendRetry<T>(cancellationToken);
                     throw new LostConnectionOnRequestException();
                 }
                 catch (System.Exception ex)
@@ -87,22 +87,22 @@ namespace Garlarel.SDK
                     else if (ex is Exception)
                         ExceptionDispatchInfo.Capture((Exception)ex).Throw();
                     
-                    await SendRetry<T>(cancellationToken);
+                    if (CanRetry()) return await SendRetry<T>(cancellationToken);
                     throw exception;
                 }
             }
         }
 
-        private async Task SendRetry<T>(CancellationToken cancellationToken)
+        private async Task<T> SendRetry<T>(CancellationToken cancellationToken)
         {
             if (!CanRetry()) 
             {
-                return;
+                return default(T);
             }
 
             _retryCount--;
             await Task.Delay(_retryDelayInMs, cancellationToken);
-            await this.SendAsync<T>(cancellationToken);
+            return await this.SendAsync<T>(cancellationToken);
         }
 
         private async Task<T> DeserializeJson<T>(HttpResponseMessage response) 
@@ -134,7 +134,7 @@ namespace Garlarel.SDK
             SDKException exception;
             try 
             {
-                exception = await DeserializeJson<SDKException>(response);
+                exception = await DeserializeJson<SDKException>(response) ?? throw new JsonSerializationException("Empty error body");
             }
             catch (Exception e) 
             { 

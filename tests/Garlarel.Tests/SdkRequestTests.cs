@@ -39,6 +39,10 @@ namespace Garlarel.Tests
             var (request, handler) = Request(() => throw new HttpRequestException("down"));
             await Assert.ThrowsAsync<NoConnectionOnRequestException>(() => request.WithRetryCount(2).SendAsync<int>());
             Assert.Equal(3, handler.Calls);
+
+            var calls = 0;
+            var (flaky, _) = Request(() => ++calls == 1 ? throw new HttpRequestException("down") : Status(HttpStatusCode.OK, "5"));
+            Assert.Equal(5, await flaky.SendAsync<int>());
         }
 
         [Fact]
@@ -57,6 +61,9 @@ namespace Garlarel.Tests
             Assert.Equal("Unhandled", unhandled.Error);
             Assert.Equal(HttpStatusCode.BadGateway, unhandled.HttpStatusCode);
             Assert.Equal("<html>gateway</html>", unhandled.Description);
+
+            var (empty, _) = Request(() => Status(HttpStatusCode.InternalServerError, ""));
+            Assert.Equal(HttpStatusCode.InternalServerError, (await Assert.ThrowsAsync<SDKException>(() => empty.SendAsync<int>())).HttpStatusCode);
         }
 
         [Fact]
@@ -66,6 +73,13 @@ namespace Garlarel.Tests
             Assert.True(await ok.OnlyCheckIfSuccessfulStatusCode().SendAsync<bool>());
             var (refused, _) = Request(() => Status(HttpStatusCode.Unauthorized, ""));
             Assert.False(await refused.OnlyCheckIfSuccessfulStatusCode().SendAsync<bool>());
+        }
+
+        [Fact]
+        public void The_language_asked_is_sent_with_each_request()
+        {
+            Assert.Equal("nl", Assert.Single(new GarlarelClient("nl").HttpClient.DefaultRequestHeaders.GetValues("Language")));
+            Assert.False(new GarlarelClient("").HttpClient.DefaultRequestHeaders.Contains("Language"));
         }
 
         [Fact]
