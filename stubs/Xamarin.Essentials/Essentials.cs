@@ -132,6 +132,8 @@ namespace Xamarin.Essentials
                 throw new TaskCanceledException("Sign-in canceled.");
             var result = new WebAuthenticatorResult();
             result.Properties["code"] = account;
+            foreach (var pair in url.Query.TrimStart('?').Split('&'))
+                if (pair.StartsWith("state=")) result.Properties["state"] = Uri.UnescapeDataString(pair.Substring(6));
             return result;
         }
     }

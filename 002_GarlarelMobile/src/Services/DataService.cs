@@ -152,7 +152,7 @@ namespace Garlarel.Mobile.Services
             LicenceCategoryDto licence = null;
             var profile = await GetUserProfileAsync();
             var licences = await _storageService.GetAsync<List<LicenceCategoryDto>>("licences");
-            if (licences != null)
+            if (licences != null && profile != null)
             {
                 licence = licences.Where(x => x.Id == profile.CurrentCategoryId).FirstOrDefault();
             }

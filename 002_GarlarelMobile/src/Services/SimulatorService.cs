@@ -336,9 +336,9 @@ namespace Garlarel.Mobile.Services
                     var indexList = new List<int>();
                     var newList = new List<QuestionDto>();
                     int startIndex = 0;
-                    int increment = questions.Count() / questionsAmount;
+                    int increment = Math.Max(1, questions.Count() / questionsAmount);
                     // on récupère les index de chaque question
-                    for (int i = 0; i < questionsAmount; i++)
+                    for (int i = 0; i < Math.Min(questionsAmount, questions.Count()); i++)
                     {
                         indexList.Add(startIndex);
                         startIndex = startIndex + increment;
@@ -447,7 +447,8 @@ namespace Garlarel.Mobile.Services
                 {
                     ChapterId = item.Key,
                     ExamId = EntityId,
-                    NbrOfQuestions = item.NbrAnswers
+                    NbrOfQuestions = item.NbrAnswers,
+                    NbrOfErrors = item.NbrAnswers
                 };
                 details.Add(detail);
             }

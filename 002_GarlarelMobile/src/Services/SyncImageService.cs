@@ -86,7 +86,7 @@ namespace Garlarel.Mobile.Services
                     break;
                 }
 
-                PreloadImagesAsync(urls);
+                await PreloadImagesAsync(urls);
 
                 imagesCount++;
             }
@@ -96,7 +96,7 @@ namespace Garlarel.Mobile.Services
         /// <summary>
         /// Preload images contained in urls list.
         /// </summary>
-        private void PreloadImagesAsync(List<string> urls)
+        private async Task PreloadImagesAsync(List<string> urls)
         {
             try
             {
@@ -108,9 +108,9 @@ namespace Garlarel.Mobile.Services
                         .PreloadAsync());
                 }
 
-                Task.WaitAll(tasks.ToArray());
+                await Task.WhenAll(tasks);
             }
-            catch (AggregateException)
+            catch (Exception)
             {
                 // ignored
             }

@@ -54,6 +54,8 @@ namespace Garlarel.Mobile.Services
             if (await Client.Register(email, password, password, platform, true))
             {
                 var token = await Client.GetUserToken(email, password);
+                if (token == null)
+                    return false;
                 OnAuthentication(token.access_token);
                 Helpers.Settings.AccessToken = token.access_token;
                 Helpers.Settings.Username = email;
@@ -78,7 +80,7 @@ namespace Garlarel.Mobile.Services
         {
             var profile = await _dataService.GetUserProfileAsync(true);
 
-            if(profile.CurrentCategoryId > 0 && profile.CurrentCategoryId != Helpers.Settings.UserLicenceId)
+            if(profile != null && profile.CurrentCategoryId > 0 && profile.CurrentCategoryId != Helpers.Settings.UserLicenceId)
             {
                 Helpers.Settings.UserLicenceId = profile.CurrentCategoryId;
                 _dataService.Sync();

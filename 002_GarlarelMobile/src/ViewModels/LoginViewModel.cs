@@ -116,13 +116,14 @@ namespace Garlarel.Mobile.ViewModels
 
             try
             {
-                var authUrl = new Uri($"https://accounts.google.com/o/oauth2/v2/auth?response_type=code&redirect_uri={redirectUri}&scope=email%20profile&client_id={googleClientId}");
+                var state = Guid.NewGuid().ToString("N");
+                var authUrl = new Uri($"https://accounts.google.com/o/oauth2/v2/auth?response_type=code&redirect_uri={redirectUri}&scope=email%20profile&client_id={googleClientId}&state={state}");
                 var callbackUrl = new Uri(redirectUri);
 
                 var authResult = await WebAuthenticator.AuthenticateAsync(authUrl, callbackUrl);
                 var token = authResult.Properties["code"];
 
-                if (await _authService.GoogleLoginAsync(token))
+                if (authResult.Properties.TryGetValue("state", out var returnedState) && returnedState == state && await _authService.GoogleLoginAsync(token))
                 {
                     if (Settings.UserLicenceId > 0)
                     {

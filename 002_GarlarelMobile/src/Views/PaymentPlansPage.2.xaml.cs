@@ -41,7 +41,7 @@ namespace Garlarel.Mobile.Views
             var oneDayCard = CreatePackCard(PackColor, "package_oneday",
                 CreatePackTitle("page_payementplans_oneday_title", PackColor),
                 new Label { Text = Translate("page_payementplans_oneday_description") },
-                CreatePackActions("page_payementplans_oneday_price", "StartOneDayPackCommand", "FastLoading", "OneDayLoading", PackColor, inverseBoolConverter));
+                CreatePackActions("page_payementplans_oneday_price", "StartOneDayPackCommand", "OneDayLoading", "OneDayLoading", PackColor, inverseBoolConverter));
             oneDayCard.Margin = new Thickness(0, 0, 0, 15);
             packsLayout.Children.Add(oneDayCard);
 

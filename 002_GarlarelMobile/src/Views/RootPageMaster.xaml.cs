@@ -31,7 +31,7 @@ namespace Garlarel.Mobile.Views
         private void ButtonHelp_Clicked(object sender, EventArgs e)
         {
             string username = Helpers.Settings.Username;
-            if (username.StartsWith("anonymous_", StringComparison.Ordinal)) {   //it's not a really username
+            if (username.Length >= 26 && username.StartsWith("anonymous_", StringComparison.Ordinal)) {   //it's not a really username
                 // The first slice starts right after the 10-character "anonymous_" prefix (chars
                 // 10–14), the second takes chars 21–25, so the name needs at least 26 characters.
                 username = "Non connecté (" + username.Substring(10,5) + "|" + username.Substring(21,5) + ")";

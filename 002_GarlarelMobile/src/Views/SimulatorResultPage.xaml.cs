@@ -37,7 +37,7 @@ namespace Garlarel.Mobile.Views
             {
                 _viewModel.GoHomeCommand.Execute(null);
             }
-            return false;
+            return true;
         }
     }
 }
