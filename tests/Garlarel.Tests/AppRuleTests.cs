@@ -86,6 +86,11 @@ namespace Garlarel.Tests
             var step = bank.Count / licence.NbrQuestions;
             var shown = (await Play(SimulatorTypeDto.Examen, q => true)).Shown;
             Assert.Equal(Enumerable.Range(0, licence.NbrQuestions).Select(i => bank[i * step].Id), shown.Select(q => q.Id));
+
+            // Fewer stored questions than the exam asks for: each is taken once.
+            await Get<IStorageService>().SaveAsync("questions", bank.Take(30).ToList());
+            Settings.LastSync = DateTime.UtcNow;
+            Assert.Equal(bank.Take(30).Select(q => q.Id), (await Play(SimulatorTypeDto.Examen, q => true)).Shown.Select(q => q.Id));
         });
 
         [Fact]
@@ -101,6 +106,7 @@ namespace Garlarel.Tests
             Assert.Equal(15 - 1, (await Play(SimulatorTypeDto.Exercice, wrongOnFirstSerious, await FirstChapter())).Result.Score);
             var allWrong = (await Play(SimulatorTypeDto.Smart, q => false)).Result;
             Assert.Equal((0, false), (allWrong.Score, allWrong.IsASuccess));
+            Assert.All(allWrong.Details, d => Assert.Equal(d.NbrOfQuestions, d.NbrOfErrors));
         });
 
         [Fact]

@@ -1,9 +1,4 @@
 using System.Diagnostics;
-using System.IO;
-using System.Linq;
-using System.Threading;
-using Garlarel.Mobile.Helpers;
-using Newtonsoft.Json.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -85,8 +80,7 @@ namespace Garlarel.Tests
         [Fact]
         public void A_classic_exam_starts_from_its_details_and_its_timer_moves_on_while_a_free_user_is_offered_the_plans()
         {
-            var folder = Directory.CreateTempSubdirectory().FullName;
-            var phone = new Phone(folder);
+            var phone = new Phone();
             var screen = phone.Do("tap 1", "tap 1", "tab 3", "1");
             Assert.Contains("Available soon", screen);
             Assert.Contains("Our plans", phone.Do("tap 1", "tap 1"));
@@ -95,12 +89,6 @@ namespace Garlarel.Tests
             var watch = Stopwatch.StartNew();
             while (!screen.Contains("3/50") && watch.ElapsedMilliseconds < 40000) screen = phone.Do("online");
             Assert.Contains("3/50", screen);
-
-            // Fewer stored questions than the exam asks for: each is taken once.
-            Assert.True(SpinWait.SpinUntil(() => Settings.LastSync != null, 20000));
-            var questions = Path.Combine(folder, "questions.json");
-            File.WriteAllText(questions, new JArray(JArray.Parse(File.ReadAllText(questions)).Take(30)).ToString());
-            Assert.Contains("1/30", new Phone(folder).Do("tab 3", "tap 1", "tap 2"));
         }
     }
 }

@@ -51,6 +51,8 @@ namespace Garlarel.Mobile.Services
 			if (registerResult)
 			{
 				var tokenResponse = await Client.GetUserToken(username, password);
+				if (tokenResponse == null)
+					return false;
 
 				OnAuthentication(tokenResponse.access_token);
 

@@ -67,9 +67,11 @@ namespace Garlarel.Mobile.Services
                     var simulatorLogsDto = await _storageService.GetAsync<System.Collections.Generic.List<SimulatorLogDto>>("simulator_logs");
                     if (simulatorLogsDto != null)
                     {
-                        foreach(var sim in simulatorLogsDto) 
+                        foreach(var sim in simulatorLogsDto.ToList()) 
                         {
                             await Client.AddSimulatorLog(sim);
+                            simulatorLogsDto.Remove(sim);
+                            await _storageService.SaveAsync("simulator_logs", simulatorLogsDto);
                         }
                         await _storageService.RemoveAsync("simulator_logs");
                     }                    
