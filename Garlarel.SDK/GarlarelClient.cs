@@ -61,7 +61,7 @@ namespace Garlarel.SDK
         public Task<Token> GetUserToken(string userName, string password)
         {
 
-            var testingContext = new[] {
+            var credentials = new[] {
                 new KeyValuePair<string, string>("username", userName),
                 new KeyValuePair<string, string>("password", password),
                 new KeyValuePair<string, string>("grant_type", "password")
@@ -72,13 +72,13 @@ namespace Garlarel.SDK
 
             return
                 request
-                .WithContent(new FormUrlEncodedContent(testingContext))
+                .WithContent(new FormUrlEncodedContent(credentials))
                 .SendAsync<Token>();
         }
 
         public Task<SocialLoginResponse> GetUserTokenByGoogleLogin(string googleAccessCode, string platform)
         {
-            var response = JsonConvert.SerializeObject(new
+            var content = JsonConvert.SerializeObject(new
             {
                 externalAccessToken = googleAccessCode,
                 provider = "Google",
@@ -90,7 +90,7 @@ namespace Garlarel.SDK
 
             return
                 request
-                    .WithContent(new StringContent(response, Encoding.UTF8, "application/json"))
+                    .WithContent(new StringContent(content, Encoding.UTF8, "application/json"))
                     .WithFallbackValue(new SocialLoginResponse())
                     .SendAsync<SocialLoginResponse>();
         }
@@ -109,14 +109,14 @@ namespace Garlarel.SDK
                 Platform = platform
             };
 
-            var response = JsonConvert.SerializeObject(register);
+            var content = JsonConvert.SerializeObject(register);
 
             var request =
                 new GarlarelRequest(HttpClient, HttpMethod.Post, "/api/Account/Register", _jsonSerializer);
 
             return 
                 request
-                .WithContent(new StringContent(response, Encoding.UTF8, "application/json"))
+                .WithContent(new StringContent(content, Encoding.UTF8, "application/json"))
                 .OnlyCheckIfSuccessfulStatusCode()
                 .SendAsync<bool>();
         }
@@ -130,14 +130,14 @@ namespace Garlarel.SDK
                 ConfirmPassword = confirmPassword
             };
 
-            var response = JsonConvert.SerializeObject(register);
+            var content = JsonConvert.SerializeObject(register);
 
             var request =
                 new GarlarelRequest(HttpClient, HttpMethod.Post, "/api/Account/RegisterAnonymous", _jsonSerializer);
 
             return
                 request
-                .WithContent(new StringContent(response, Encoding.UTF8, "application/json"))
+                .WithContent(new StringContent(content, Encoding.UTF8, "application/json"))
                 .OnlyCheckIfSuccessfulStatusCode()
                 .SendAsync<bool>();
         }
@@ -306,14 +306,14 @@ namespace Garlarel.SDK
 
         public Task<bool> AddBookmark(BookmarksDto bookmark)
         {
-            var response = JsonConvert.SerializeObject(bookmark);
+            var content = JsonConvert.SerializeObject(bookmark);
 
             var request =
                 new GarlarelRequest(HttpClient, HttpMethod.Post, "/api/chapters/bookmark", _jsonSerializer);
 
             return
                 request
-                .WithContent(new StringContent(response, Encoding.UTF8, "application/json"))
+                .WithContent(new StringContent(content, Encoding.UTF8, "application/json"))
                 .OnlyCheckIfSuccessfulStatusCode()
                 .SendAsync<bool>();
         }
@@ -548,14 +548,14 @@ namespace Garlarel.SDK
 
         public Task<bool> AddSimulatorLog(SimulatorLogDto simulatorLog)
         {
-            var response = JsonConvert.SerializeObject(simulatorLog);
+            var content = JsonConvert.SerializeObject(simulatorLog);
 
             var request =
                 new GarlarelRequest(HttpClient, HttpMethod.Post, "api/simulators/simulatorLog", _jsonSerializer);
 
             return
                 request
-                .WithContent(new StringContent(response, Encoding.UTF8, "application/json"))
+                .WithContent(new StringContent(content, Encoding.UTF8, "application/json"))
                 .WithFallbackValue(false)
                 .SendAsync<bool>();
         }

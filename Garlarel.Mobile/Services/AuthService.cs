@@ -42,8 +42,8 @@ namespace Garlarel.Mobile.Services
 
 		public async Task<bool> AnonymousLoginAsync()
 		{
-			Random rdm = new Random();
-			string username = $"anonymous_{rdm.Next(99999)}@garlarel_{rdm.Next(99999)}.be";
+			Random random = new Random();
+			string username = $"anonymous_{random.Next(99999)}@garlarel_{random.Next(99999)}.be";
 			string password = $"Psw_{NextSecureInt(9999999)}!";
 
 			var registerResult = await Client.Register(username, password, password, true);

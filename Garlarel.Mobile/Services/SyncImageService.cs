@@ -76,10 +76,10 @@ namespace Garlarel.Mobile.Services
                 questions.AddRange(ultimateQuestions);
             }
 
-            var imagesCount = 0;
+            var batchIndex = 0;
             while (true)
             {
-                var urls = questions.Skip(imagesCount * 10).Take(10).Select(q => q.PictureUrlFull).ToList();
+                var urls = questions.Skip(batchIndex * 10).Take(10).Select(q => q.PictureUrlFull).ToList();
 
                 if (urls.Count == 0)
                 {
@@ -88,7 +88,7 @@ namespace Garlarel.Mobile.Services
 
                 await PreloadImagesAsync(urls);
 
-                imagesCount++;
+                batchIndex++;
             }
             }
         }

@@ -14,7 +14,7 @@ namespace Garlarel.Mobile.ViewModels
     public class ExercicesViewModel : BaseViewModel
     {
         private readonly ISimulatorService _simulatorService;
-        private readonly IUserService _authService;
+        private readonly IUserService _userService;
         private DateTime? _lastRefresh;
 
         public ObservableCollection<ChapterResultDto> ChapterResults { get; set; }
@@ -61,7 +61,7 @@ namespace Garlarel.Mobile.ViewModels
         public ExercicesViewModel() : base(AppResources.title_succeed)
         {
             _simulatorService = DependencyService.Get<ISimulatorService>();
-            _authService = DependencyService.Get<IUserService>();
+            _userService = DependencyService.Get<IUserService>();
             ChapterResults = new ObservableCollection<ChapterResultDto>();
 
             OpenSimulatorCommand = new Command<ChapterResultDto>(async (chapter) =>

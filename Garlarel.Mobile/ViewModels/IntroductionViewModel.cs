@@ -12,14 +12,14 @@ namespace Garlarel.Mobile.ViewModels
 {
     internal class IntroductionViewModel : BaseViewModel
     {
-        public IUserService _authService { get; set; }
+        public IUserService _userService { get; set; }
         public ICommand GoToLoginCommand { get; set; }
 
         public ICommand GoToLicencesListCommand { get; set; }
 
         public IntroductionViewModel() : base(string.Empty)
         {
-            _authService = DependencyService.Get<IUserService>();
+            _userService = DependencyService.Get<IUserService>();
             GoToLoginCommand = new Command(async () => await GoToLogin());
             GoToLicencesListCommand = new Command(async () => await AnonymousLogin());
         }
@@ -49,7 +49,7 @@ namespace Garlarel.Mobile.ViewModels
             {
                 IsBusy = true;
 
-                if (await _authService.AnonymousLoginAsync())
+                if (await _userService.AnonymousLoginAsync())
                 {
                     await NavigationService.NavigateToAsync<LicencesListViewModel>();
                 }

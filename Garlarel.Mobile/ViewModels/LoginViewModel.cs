@@ -11,7 +11,7 @@ namespace Garlarel.Mobile.ViewModels
 {
     internal class LoginViewModel : BaseViewModel
     {
-        private IUserService _authService;
+        private IUserService _userService;
 
         public string UserName { get; set; }
         public string Password { get; set; }
@@ -34,7 +34,7 @@ namespace Garlarel.Mobile.ViewModels
 
         public LoginViewModel() : base(AppResources.title_signin)
         {
-            _authService = DependencyService.Get<IUserService>();
+            _userService = DependencyService.Get<IUserService>();
             LoginCommand = new Command(Login);
             GoogleLoginCommand = new Command(GoogleLogin);
             PasswordRecoveryCommand = new Command(OpenPasswordRecovery);
@@ -53,7 +53,7 @@ namespace Garlarel.Mobile.ViewModels
             {
                 IsBusy = true;
 
-                if (await _authService.LoginAsync(UserName, Password))
+                if (await _userService.LoginAsync(UserName, Password))
                 {
                     if (Settings.UserLicenceId > 0)
                     {
@@ -123,7 +123,7 @@ namespace Garlarel.Mobile.ViewModels
                 var authResult = await WebAuthenticator.AuthenticateAsync(authUrl, callbackUrl);
                 var token = authResult.Properties["code"];
 
-                if (authResult.Properties.TryGetValue("state", out var returnedState) && returnedState == state && await _authService.GoogleLoginAsync(token))
+                if (authResult.Properties.TryGetValue("state", out var returnedState) && returnedState == state && await _userService.GoogleLoginAsync(token))
                 {
                     if (Settings.UserLicenceId > 0)
                     {

@@ -19,7 +19,7 @@ namespace Garlarel.Mobile.Views {
             extendedListView.SetValue(Grid.RowProperty, 1);
             extendedListView.SetBinding(ItemsView<Cell>.ItemsSourceProperty, new Binding("ExamResults"));
             extendedListView.HasUnevenRows = true;
-            extendedListView.ItemSelected += UserInfoListView_ItemSelected;
+            extendedListView.ItemSelected += ExamResultsListView_ItemSelected;
             extendedListView.SeparatorVisibility = SeparatorVisibility.Default;
             extendedListView.Margin = new Thickness(20d, 0d, 20d, 0d);
 

@@ -20,7 +20,7 @@ namespace Garlarel.Mobile.Views
             BindingContext = new ExamDetailsViewModel();
         }
 
-        void UserInfoListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
+        void ExamResultsListView_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
             ((ListView)sender).SelectedItem = null;
         }

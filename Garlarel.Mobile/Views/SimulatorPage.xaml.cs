@@ -15,7 +15,7 @@ namespace Garlarel.Mobile.Views
     {
         SimulatorViewModel _viewModel;
         bool _isAborted;
-        CancellationTokenSource _cancellationToken;
+        CancellationTokenSource _cancellationTokenSource;
 
         public INavigation Nav => Navigation;
         public PageType PageType { get; set; } = PageType.NavigationModal;
@@ -71,9 +71,9 @@ namespace Garlarel.Mobile.Views
 
             ProgressBar.Progress = 0;
             _isAborted = false;
-            _cancellationToken = new CancellationTokenSource();
+            _cancellationTokenSource = new CancellationTokenSource();
 
-            await Task.Delay(GetReadingTime(), _cancellationToken.Token).ContinueWith(t =>
+            await Task.Delay(GetReadingTime(), _cancellationTokenSource.Token).ContinueWith(t =>
             {
                 if (!t.IsCanceled)
                 {
@@ -93,7 +93,7 @@ namespace Garlarel.Mobile.Views
         {
             if (!ProgressBar.IsVisible) return;
 
-            _cancellationToken?.Cancel();
+            _cancellationTokenSource?.Cancel();
 
             if (ProgressBar.AnimationIsRunning("SetProgress"))
             {

@@ -10,13 +10,13 @@ namespace Garlarel.Mobile.Services.Implementations
 {
     public class ChatbotService
     {
-        public async Task<ChatbotResponseDto> GetChatbotResponse(string Question, System.Collections.Generic.List<ChatbotHistory> answers, String chatId)
+        public async Task<ChatbotResponseDto> GetChatbotResponse(string question, System.Collections.Generic.List<ChatbotHistory> history, String chatId)
         {
             var chatbotRequest = new ChatbotRequestDto
             {
-                Chat_history = answers,
+                Chat_history = history,
                 Chat_id = chatId,
-                Question = Question,
+                Question = question,
                 Question_input = "",
                 Image_description = ""
             };
