@@ -84,8 +84,8 @@ namespace Garlarel.SDK
                         exception = new IOSocketException();
                     else if (string.Equals(exceptionTypeFullName, "Java.IO.IOException"))
                         exception = new NoConnectionOnRequestException();
-                    else if (ex is Exception)
-                        ExceptionDispatchInfo.Capture((Exception)ex).Throw();
+                    else
+                        ExceptionDispatchInfo.Capture(ex).Throw();
                     
                     if (CanRetry()) return await SendRetry<T>(cancellationToken);
                     throw exception;

@@ -78,24 +78,16 @@ namespace Garlarel.Mobile.Services
 
         public async Task<List<QuestionDto>> GetSmartExamQuestionsAsync()
         {
-            var simulator = new SimulatorDto();
+            var simulator = await Client.StartSmartExamSimulator(Settings.UserLicenceId);
 
-            simulator = await Client.StartSmartExamSimulator(Settings.UserLicenceId);
-
-            var returnedQuestions = simulator?.Questions;
-
-            return returnedQuestions;
+            return simulator?.Questions;
         }
 
         public async Task<List<QuestionDto>> GetUltimateExamQuestionsAsync()
         {
-            var simulator = new SimulatorDto();
+            var simulator = await Client.StartUltimateExamSimulator(Settings.UserLicenceId);
 
-            simulator = await Client.StartUltimateExamSimulator(Settings.UserLicenceId);
-
-            var returnedQuestions = simulator?.Questions;
-
-            return returnedQuestions;
+            return simulator?.Questions;
         }
 
         #endregion

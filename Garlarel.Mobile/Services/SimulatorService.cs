@@ -235,21 +235,6 @@ namespace Garlarel.Mobile.Services
         {
             try
             {
-                PlatformOrigin platformOrigin = PlatformOrigin.Unknown;
-
-                switch (Device.RuntimePlatform)
-                {
-                    case "Android":
-                        platformOrigin = PlatformOrigin.MobileAndroid;
-                        break;
-                    case "iOS":
-                        platformOrigin = PlatformOrigin.MobileiOS;
-                        break;
-                    default:
-                        platformOrigin = PlatformOrigin.MobileUnknow;
-                        break;
-                }
-
                 var simulatorLog = new SimulatorLogDto
                 {
                     SimulatorType = SimulatorType,

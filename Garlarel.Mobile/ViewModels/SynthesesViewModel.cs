@@ -114,7 +114,7 @@ namespace Garlarel.Mobile.ViewModels
                         Bookmarks[index] = bookmark;
                     }
                 }
-                HasBookmarks = Bookmarks?.Count() != 0 ? true : false;
+                HasBookmarks = Bookmarks?.Count() != 0;
             }
             catch (Exception)
             {

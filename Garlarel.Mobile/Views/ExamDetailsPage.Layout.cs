@@ -7,7 +7,7 @@ using Xamarin.Forms.Xaml;
 namespace Garlarel.Mobile.Views {
     public partial class ExamDetailsPage : BaseView, Garlarel.Mobile.Interfaces.INavigable {
         private void InitializeComponent() {
-            string Translate(string key) => (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            string Translate(string key) => (string)new TranslateExtension { Text = key }.ProvideValue(null);
             object Resource(string key) => Resources.TryGetValue(key, out var value) ? value : Application.Current.Resources[key];
 
             Color primary = (Color)Resource("Primary");

@@ -339,7 +339,7 @@ namespace Garlarel.Mobile.Views
 
         private static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }

@@ -117,7 +117,7 @@ namespace Garlarel.Mobile.Views
 
         static string Translate(string key)
         {
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         static Label CreateSectionTitle(string textKey)
