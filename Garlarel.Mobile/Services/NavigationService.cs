@@ -131,9 +131,9 @@ namespace Garlarel.Mobile.Services
             // Naming rule: "RootViewModel" maps to "Garlarel.Mobile.Views.RootPage", looked up in
             // the view model's assembly.
             var viewType = "Garlarel.Mobile.Views." + viewModelType.Name.Replace("ViewModel", "Page");
-            var viewTypeName = viewModelType.GetTypeInfo().Assembly.FullName;
+            var viewAssemblyName = viewModelType.GetTypeInfo().Assembly.FullName;
             // Type.GetType returns null when no such page exists, and CreatePage reports that.
-            return Type.GetType(string.Format(CultureInfo.InvariantCulture, "{0}, {1}", viewType, viewTypeName));
+            return Type.GetType(string.Format(CultureInfo.InvariantCulture, "{0}, {1}", viewType, viewAssemblyName));
         }
 
         //+ CREATE PAGE

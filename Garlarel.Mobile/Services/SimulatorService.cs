@@ -439,13 +439,13 @@ namespace Garlarel.Mobile.Services
             }
 
             // on récupère le nombre de bonnes questions par chapitre et par série
-            foreach (var log in _answerLogs.Where(x => x.IsRight).GroupBy(x => x.ChapterId).Select(group => new { group.Key, NbrAnswers = group.Count() }).ToList())
+            foreach (var rightAnswers in _answerLogs.Where(x => x.IsRight).GroupBy(x => x.ChapterId).Select(group => new { group.Key, NbrAnswers = group.Count() }).ToList())
             {
-                var detail = details.Where(x => x.ChapterId == log.Key).FirstOrDefault();
+                var detail = details.Where(x => x.ChapterId == rightAnswers.Key).FirstOrDefault();
                 if (detail != null)
                 {
-                    detail.NbrOfGoodAnswers = log.NbrAnswers;
-                    detail.NbrOfErrors = detail.NbrOfQuestions - log.NbrAnswers;
+                    detail.NbrOfGoodAnswers = rightAnswers.NbrAnswers;
+                    detail.NbrOfErrors = detail.NbrOfQuestions - rightAnswers.NbrAnswers;
                 }                
             }
 
