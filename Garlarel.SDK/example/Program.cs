@@ -1,4 +1,4 @@
-// The SDK's jobs against the API at GARLAREL_API_URL (e.g. stubs/GarlarelApi), printing what comes back.
+// The SDK's calls against the API at GARLAREL_API_URL (e.g. stubs/GarlarelApi), printing what comes back.
 using Garlarel.SDK;
 using Garlarel.SDK.Models;
 

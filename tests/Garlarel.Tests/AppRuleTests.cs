@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Garlarel.Tests
 {
-    // The rules the jobs rest on, through the services the app registers, on the app's main thread.
+    // The rules the app's features rest on, through the services the app registers, on the app's main thread.
     [Collection("phone")]
     public class AppRuleTests
     {
@@ -148,7 +148,7 @@ namespace Garlarel.Tests
             await ChooseCarLicence();
             var data = Get<IDataService>();
             Assert.True(await Get<ISyncDataService>().FullSyncAsync());
-            // The reads that the offline job test does not take.
+            // The reads that the offline test in TheoryPlansChatTests does not take.
             var reads = new Func<Task<object>>[]
             {
                 async () => await data.GetLicencesAsync(), async () => await data.GetQuestionsAsync(), async () => await data.GetPrioritiesQuestionsAsync(),

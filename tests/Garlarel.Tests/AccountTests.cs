@@ -10,7 +10,7 @@ using Xunit;
 namespace Garlarel.Tests
 {
     [Collection("phone")]
-    public class AccountJobTests
+    public class AccountTests
     {
         [Fact]
         public void A_stored_account_starts_on_the_root_tabs_and_syncs_what_an_offline_choice_skipped()

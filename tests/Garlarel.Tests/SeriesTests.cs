@@ -5,7 +5,7 @@ using Xunit;
 namespace Garlarel.Tests
 {
     [Collection("phone")]
-    public class SeriesJobTests
+    public class SeriesTests
     {
         // Answers with the first proposal, going on after each correction, until the series ends.
         static string Finish(Phone phone, string screen)

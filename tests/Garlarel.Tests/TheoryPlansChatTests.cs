@@ -10,7 +10,7 @@ using Xunit;
 namespace Garlarel.Tests
 {
     [Collection("phone")]
-    public class TheoryPlansChatJobTests
+    public class TheoryPlansChatTests
     {
         // A store that takes the payment: the purchase comes back in the given state, later listed as paid.
         class PayingStore : IInAppBilling

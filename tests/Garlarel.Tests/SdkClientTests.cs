@@ -8,11 +8,11 @@ using Xunit;
 
 namespace Garlarel.Tests
 {
-    // The SDK's jobs through GarlarelClient against the API stub: what is sent is read back.
-    public class SdkJobTests : IClassFixture<WebApplicationFactory<Program>>
+    // The SDK's calls through GarlarelClient against the API stub: what is sent is read back.
+    public class SdkClientTests : IClassFixture<WebApplicationFactory<Program>>
     {
         readonly WebApplicationFactory<Program> _api;
-        public SdkJobTests(WebApplicationFactory<Program> api) => _api = api;
+        public SdkClientTests(WebApplicationFactory<Program> api) => _api = api;
 
         async Task<GarlarelClient> SignedIn(bool anonymous = false)
         {
